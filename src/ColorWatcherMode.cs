@@ -1,0 +1,6 @@
+public enum ColorWatcherMode
+{
+	Theme,
+	Room,
+	Desk
+}

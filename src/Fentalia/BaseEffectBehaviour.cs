@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Fentalia
+{
+    public class BaseEffectBehaviour : MonoBehaviour
+    {
+    }
+}

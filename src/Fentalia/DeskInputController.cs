@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Fentalia
+{
+    public class DeskInputController : MonoBehaviour
+    {
+        public DeskManager Manager;
+    }
+}

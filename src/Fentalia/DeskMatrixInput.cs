@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Fentalia
+{
+    public class DeskMatrixInput : MonoBehaviour
+    {
+        private void Start()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace Fentalia
+{
+    public class Stone : DeskObject
+    {
+    }
+}

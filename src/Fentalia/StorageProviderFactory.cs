@@ -1,0 +1,13 @@
+namespace Fentalia
+{
+    public static class StorageProviderFactory
+    {
+        /// <summary>
+        /// Always returns the Steam provider.
+        /// </summary>
+        public static IStorageProvider Create()
+        {
+            return new SteamStorageProvider();
+        }
+    }
+}

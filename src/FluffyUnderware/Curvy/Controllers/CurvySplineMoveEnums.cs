@@ -1,0 +1,5 @@
+using FluffyUnderware.DevTools;
+
+namespace FluffyUnderware.Curvy.Controllers
+{
+}

@@ -1,0 +1,5 @@
+public interface IAchievementProvider
+{
+    void LevelCompleted(int levelNumber);
+    void ShowAchievements();
+}

@@ -1,0 +1,5 @@
+public enum IMGFormat
+{
+	Tga,
+	Jpg
+}

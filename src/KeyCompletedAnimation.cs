@@ -1,0 +1,6 @@
+public enum KeyCompletedAnimation
+{
+	KeyCompleted,
+	KeyCompletedIntroducing,
+	KeyCompletedIntroducingDone
+}

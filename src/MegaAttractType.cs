@@ -1,0 +1,6 @@
+public enum MegaAttractType
+{
+    Attract,
+    Repulse,
+    Rotate,
+}

@@ -1,0 +1,6 @@
+public enum MegaFallOff
+{
+    Gauss,
+    Linear,
+    Point
+}

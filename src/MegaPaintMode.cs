@@ -1,0 +1,10 @@
+public enum MegaPaintMode
+{
+    /// <summary>
+    /// Add is 0, the value an unassigned field holds.
+    /// </summary>
+    Add,
+    Subtract,
+    Set,
+    Multiply,
+}

@@ -1,0 +1,5 @@
+public enum MegaShapeEase
+{
+    Linear,
+    Sine
+}

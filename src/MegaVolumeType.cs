@@ -1,0 +1,5 @@
+public enum MegaVolumeType
+{
+    Box,
+    Sphere
+}

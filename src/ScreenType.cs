@@ -1,0 +1,6 @@
+public enum ScreenType
+{
+	V,
+	S,
+	H
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Three ordered states, 0 to 2; Shown is the last member.
+/// </summary>
+public enum ShowShopStatus
+{
+	NoNeed,
+	Need,
+	Shown
+}
