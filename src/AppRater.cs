@@ -1,6 +1,5 @@
 using Fentalia;
 using UnityEngine;
-using UnityEngine.iOS;
 
 /// <summary>
 /// Holds store rating links. Review requests are skipped below level _requestReviewLevel, which

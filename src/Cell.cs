@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// One board cell: its tile plus at most one artifact, a trap, an energy socket or a portal skin.
@@ -310,13 +309,4 @@ public class Cell : MonoBehaviour {
 		MdCol = new int[5];
 		MdIndex = new int[5];
 	}
-}
-
-public enum CellType {
-	None,
-	Energy,
-	Trap,
-	PortalIn,
-	PortalOut,
-	Barrier
 }

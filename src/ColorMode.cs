@@ -1,5 +1,6 @@
 public enum ColorMode
 {
 	Color,
+	Normal = Color,
 	Gradient
 }

@@ -1,6 +1,7 @@
 public enum ColorWatcherMode
 {
 	Theme,
+	Game = Theme,
 	Room,
 	Desk
 }

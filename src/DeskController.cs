@@ -76,8 +76,8 @@ public class DeskController : MonoBehaviour
 	public event EventHandler Filled;
 	public event EventHandler MoveStarted;
 	public event EventHandlerSender<DeskController> Moved;
-	public event EventHandler<DeskController, DeskControllerMatchedEventArgs> Matched;
-	public event EventHandler<DeskController, DeskControllerRemovedEventArgs> Removed;
+	public event Fentalia.EventHandler<DeskController, DeskControllerMatchedEventArgs> Matched;
+	public event Fentalia.EventHandler<DeskController, DeskControllerRemovedEventArgs> Removed;
 	public event EventHandlerSender<DeskController> WillShow;
 	public event EventHandlerSender<DeskController> Shown;
 
@@ -597,7 +597,7 @@ public class DeskController : MonoBehaviour
                 if (tile.Bonus == Bonus.Special && --tile.AnnihilationCounter <= 0)
                 {
                     ClearCellTile(tile.Cell);
-                    tile.RegularExplode(_matcher.HasFigures);
+                    tile.RegularExplode(_matcher.HasFigures, false);
                 }
             }
         }

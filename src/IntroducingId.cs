@@ -1,6 +1,7 @@
 public enum IntroducingId
 {
 	None,
+	Nope = None,
 	/// <summary>
 	/// Level1 through Level11 have the values 1 through 11.
 	/// </summary>

@@ -4,6 +4,7 @@
 public enum ShowShopStatus
 {
 	NoNeed,
+	None = NoNeed,
 	Need,
 	Shown
 }

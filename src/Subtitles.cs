@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Fentalia;
 using JetBrains.Annotations;
 using System;

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public class TestButtonsController : MonoBehaviour
 {
-	public Button TestButtonPrefab;
+	public UnityEngine.UI.Button TestButtonPrefab;
 	public GridLayoutGroup Buttons;
 	public Text SwipeThresholdLabel;
 	public Text SwipeSpeedLabel;

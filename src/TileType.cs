@@ -8,6 +8,7 @@ public enum TileType
 	Second,
 	Third,
 	NotMatchableTiles,
+	Boulder = NotMatchableTiles,
 	Stone,
 	BarrierStone,
 	VerticalStone,

@@ -4,13 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public enum ScreenType
-{
-  V,
-  H,
-  S
-}
-
 public class UIScreenWatcher : UIBehaviour
 {
   [NonSerialized] public int ScreenWidth;

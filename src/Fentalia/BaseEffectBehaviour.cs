@@ -2,7 +2,10 @@ using UnityEngine;
 
 namespace Fentalia
 {
-    public class BaseEffectBehaviour : MonoBehaviour
+    public class BaseEffectBehaviour : MonoBehaviour, IEffect
     {
+        public virtual float Float0 { get; set; }
+        public virtual void Enable() { }
+        public virtual void Disable() { }
     }
 }

@@ -2,11 +2,6 @@ using UnityEngine;
 
 namespace Fentalia
 {
-    public interface IUrlOpener
-    {
-        void OpenUrl(string url, string specialUrl);
-    }
-
     public class CommonUrlOpener : IUrlOpener
     {
         public void OpenUrl(string url, string specialUrl)

@@ -1,0 +1,9 @@
+namespace Fentalia
+{
+	/// <summary>
+	/// Marks objects whose [InspectorProperty] properties are shown and stored as settings.
+	/// </summary>
+	public interface IInspectorProperties
+	{
+	}
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+
+namespace Fentalia
+{
+	public class PlayerPrefsProvider : IPrefsProvider
+	{
+		public int GetInt(string key, int defaultValue)
+		{
+			return PlayerPrefs.GetInt(key, defaultValue);
+		}
+
+		public void SetInt(string key, int value)
+		{
+			PlayerPrefs.SetInt(key, value);
+		}
+
+		public float GetFloat(string key, float defaultValue)
+		{
+			return PlayerPrefs.GetFloat(key, defaultValue);
+		}
+
+		public void SetFloat(string key, float value)
+		{
+			PlayerPrefs.SetFloat(key, value);
+		}
+
+		public string GetString(string key, string defaultValue)
+		{
+			return PlayerPrefs.GetString(key, defaultValue);
+		}
+
+		public void SetString(string key, string value)
+		{
+			PlayerPrefs.SetString(key, value);
+		}
+
+		public void Save()
+		{
+			PlayerPrefs.Save();
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine.Events;
+
+namespace Fentalia
+{
+	[System.Serializable]
+	public class UnityFloatEvent : UnityEvent<float>
+	{
+	}
+}
