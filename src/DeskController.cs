@@ -274,17 +274,16 @@ public class DeskController : MonoBehaviour
         _rows = _cols = _deskSize;
 
         Cells = CellsTransform.GetComponentsInChildren<Cell>(true);
+        if (Cells.IsNullOrEmpty())
+        {
+            CreateDeskCells();
+        }
         _count = Cells.Length;
         _tempCellsBuffer = new Cell[_count];
         _tempCellsBufferCount = 0;
 
         MovingContexts = new MoveTileContext[_count];
         MovingContextsCount = 0;
-
-        if (Cells.IsNullOrEmpty())
-        {
-            CreateDeskCells();
-        }
 
         SetupCellsIndices();
         InitCellsAlongDirections();
@@ -318,6 +317,7 @@ public class DeskController : MonoBehaviour
 			for (int col = 0; col < _cols; col++)
 			{
 				Cell cell = Instantiate(CellPrefab, CellsTransform, false);
+				Cells[row * _cols + col] = cell;
 				cell.transform.localPosition = new Vector3(addX + col * Settings.CellSize, y, 0f);
 			}
 		}
