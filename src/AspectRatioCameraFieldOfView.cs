@@ -49,8 +49,7 @@ public class AspectRatioCameraFieldOfView : MonoBehaviour
     else
       value = MaxHorizontalCameraFieldOfView;
 
-    // Sets the field of view on Camera.main, which may not be the camera this component sits on.
-    Camera.main.fieldOfView = value;
+    GetComponent<Camera>().fieldOfView = value;
   }
 
   float GetFieldOfView(float x, float x1, float y1, float x2, float y2)

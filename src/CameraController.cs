@@ -107,8 +107,7 @@ public class CameraController : MonoBehaviour
     {
         get { return _currentPoint; }
         // When leaving a puzzle for the Cube, the Cube point is not marked current here;
-        // RunAfterMoveActions marks it once the move ends. FirstOrDefault followed by a member
-        // access throws if no point matches the value.
+        // RunAfterMoveActions marks it once the move ends.
         private set
         {
             if (_currentPoint == value) return;
@@ -116,7 +115,7 @@ public class CameraController : MonoBehaviour
             var current = _aspectRatioCameraPoints.FirstOrDefault(p => p.IsCurrent == true);
             if (current != null) current.IsCurrent = false;
             if (!(IsPuzzleCameraPoint(_fromPoint) && _currentPoint == CameraPoint.Cube))
-                _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint).IsCurrent = true;
+                _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint)?.IsCurrent = true;
         }
     }
 
@@ -160,9 +159,7 @@ public class CameraController : MonoBehaviour
     /// centred on the current level's door, or on the Cube while level 1's puzzle is being passed.
     /// </summary>
     private void MoveInitial() {
-        // CurrentLevel is dereferenced here before the null check further down, so that check does
-        // not guard this line.
-        if (Fentalia.SceneSingleton<GameScene>.Instance.LevelController.CurrentLevel.Number == 0) {
+        if (_levelController.CurrentLevel != null && _levelController.CurrentLevel.Number == 0) {
             MoveTo(CameraPoint.World0, true);
         } else {
             MoveTo(CameraPoint.Room, true);
@@ -257,10 +254,6 @@ public class CameraController : MonoBehaviour
         var position = aspectRatioCameraPoint.GetPosition(inDoorScroller);
         var rotation = aspectRatioCameraPoint.GetRotation();
 
-        // Puzzle-to-Cube returns with no animation and no after-move actions, so _isMoving stays
-        // true and buttons stay blocked; later MoveTo calls are ignored unless something else
-        // calls RunAfterMoveActions.
-        if (IsPuzzleCameraPoint(_fromPoint) && CurrentPoint == CameraPoint.Cube) return;
         if (!moveInstantly)
         {
             RunMoveAnimation(position, rotation);
@@ -555,14 +548,14 @@ public class CameraController : MonoBehaviour
         {
             _levelController.ResumeCurrentPuzzleWithDelay();
         }
-        else if (_fromPoint == CameraPoint.Room && IsWorldCameraPoint(CurrentPoint))
+        else if ((_fromPoint == CameraPoint.Room || _fromPoint == CameraPoint.None) && IsWorldCameraPoint(CurrentPoint))
         {
             MovedToWorld.Invoke();
         }
         else if (IsPuzzleCameraPoint(_fromPoint) && CurrentPoint == CameraPoint.Cube)
         {
             // Deferred current-point marking skipped by the CurrentPoint setter.
-            _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint).IsCurrent = true;
+            _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint)?.IsCurrent = true;
             CubeStartedTalking.Invoke();
         }
         else if (_fromPoint == CameraPoint.Cube && CurrentPoint == CameraPoint.Room)

@@ -112,14 +112,13 @@ public class Cube : MonoBehaviour
         var phraseOriginal = termData.GetTranslation(_originalLanguageIndex);
         phraseOriginal = phraseOriginal.Replace("\n", string.Empty);
 
-        // Tags are used in source order; a translation with more placeholders than source tags
-        // runs past the array.
+        // Tags are used in source order; placeholders beyond the source's tags are dropped.
         var speechEvents = _speechEventRegex.Matches(phraseOriginal).Cast<System.Text.RegularExpressions.Match>().Select(m => m.Value).ToArray();
 
         int actionNumber = 0;
         while (phrase.Contains(Action))
         {
-            phrase = Fentalia.StringTools.ReplaceFirst(phrase, Action, speechEvents[actionNumber]);
+            phrase = Fentalia.StringTools.ReplaceFirst(phrase, Action, actionNumber < speechEvents.Length ? speechEvents[actionNumber] : string.Empty);
             actionNumber++;
         }
 

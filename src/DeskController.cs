@@ -1856,13 +1856,7 @@ public class DeskController : MonoBehaviour
     {
         if (CalculateMatch())
         {
-            var deskMatchedEventArgs = new DeskControllerRemovedEventArgs();
-            StartCoroutine(RemoveMatchingTiles(deskMatchedEventArgs));
-
-            if (deskMatchedEventArgs.TilesCount != 0)
-            {
-                Removed.Notify(this, deskMatchedEventArgs);
-            }
+            StartCoroutine(RemoveMatchingTilesAfterAppearing());
         }
         else
         {
@@ -1871,6 +1865,20 @@ public class DeskController : MonoBehaviour
 
         ResetMoveDirection();
         return true;
+    }
+
+    /// <summary>
+    /// Removed is told once the delayed removals of a match made by the incoming tile are done.
+    /// </summary>
+    private IEnumerator RemoveMatchingTilesAfterAppearing()
+    {
+        var deskMatchedEventArgs = new DeskControllerRemovedEventArgs();
+        yield return RemoveMatchingTiles(deskMatchedEventArgs);
+
+        if (deskMatchedEventArgs.TilesCount != 0)
+        {
+            Removed.Notify(this, deskMatchedEventArgs);
+        }
     }
 
     private void BreakNewTileAfterMove(TileType tileType)

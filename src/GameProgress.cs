@@ -154,6 +154,12 @@ public class GameProgress : InspectorPropertiesScriptable
         // Read before Progress is assigned below, so the setter sees the saved sync choice.
         _dontSync = PlayerPrefs.GetInt(DontSyncKey) != 0;
 
+        _storageProvider = StorageProviderFactory.Create();
+        if (_storageProvider != null)
+        {
+            _storageProvider.Synchronize();
+        }
+
         if (OverwriteProgress)
         {
             // Goes through the setter, so the override is persisted and pushed to storage.
@@ -166,10 +172,8 @@ public class GameProgress : InspectorPropertiesScriptable
             _progress = PlayerPrefs.GetInt(ProgressKey);
         }
 
-        _storageProvider = StorageProviderFactory.Create();
         if (_storageProvider != null)
         {
-            _storageProvider.Synchronize();
             if (DontSync)
             {
                 return;

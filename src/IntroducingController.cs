@@ -118,8 +118,9 @@ public class IntroducingController : MonoBehaviour
 
     private bool IsNeedRunIntroducing(IntroducingId introducingId)
     {
-        // Level11 is never run as an intro.
-        if (introducingId == IntroducingId.Level11)
+        // Level11 is never run as an intro; the settings switch level and obstacle intros off.
+        if (introducingId == IntroducingId.Level11 ||
+            !(IsLevelIntroducing(introducingId) ? _settingsController.Introducing : _settingsController.Obstacle))
         {
             return false;
         }

@@ -99,7 +99,7 @@ public class Level01 : Level
                 // Opening the tutorial key marks the keys introducing as played so it is not shown
                 // again.
                 _tutorialKey.OpenPart();
-                GameScene.Instance.UIManager.IntroducingController.MarkIntroducingPlayed(IntroducingId.Keys, false);
+                GameScene.Instance.UIManager.IntroducingController.MarkIntroducingPlayed(IntroducingId.Keys);
                 PrepareObstacleIntroducingIfNeeded();
             }
         }

@@ -70,15 +70,13 @@ public class Level11 : Level
             var totalStatesCount = _environmentLevel.Theme.States.Length;
 
             // Cycles through the non-reserved states of the borrowed theme, wrapping back to the
-            // first one past the reserved range; each read advances the counter.
+            // first one past the reserved range; each new key advances the counter.
             if (_themeStateNumber < reservedStatesCount || _themeStateNumber >= totalStatesCount)
             {
                 _themeStateNumber = reservedStatesCount;
             }
 
-            // Post-increment: a read returns the current state and moves to the next, so reading
-            // this property has a side effect.
-            return _themeStateNumber++;
+            return _themeStateNumber;
         }
     }
 
@@ -147,6 +145,7 @@ public class Level11 : Level
 
     protected override void OnLevelWillOpen()
     {
+        ++_themeStateNumber;
         GameScene.Instance.UIManager.Key.Invoke();
     }
 

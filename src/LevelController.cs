@@ -557,6 +557,10 @@ public class LevelController : MonoBehaviour
             {
                 SetDoorOpened(doorIndex, isOpened);
             }
+
+            // The earlier doors' sounds must not replace the last door's own.
+            if (isOpened)
+                PlayLoopedSfx(_levels.Length - 1);
         }
     }
 

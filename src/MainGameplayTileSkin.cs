@@ -150,7 +150,7 @@ public class MainGameplayTileSkin : MonoBehaviour
     protected virtual void Start()
     {
         if (_rotateRandomlyAtStart)
-            RotateRandomly(true);
+            RotateRandomly(_tile != null);
     }
 
     private void OnDestroy()

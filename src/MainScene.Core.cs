@@ -37,7 +37,7 @@ public static partial class MainScene
 		scene.SettingsController = CoreSettings();
 		scene.GameplaySettings = CoreGameplay();
 		// Its progress bounds follow the levels' step numbering and are set with the levels.
-		scene.GameProgress = Asset<GameProgress>("GameProgress");
+		scene.GameProgress = _coreProgress = _coreProgress != null ? _coreProgress : Asset<GameProgress>("GameProgress");
 
 		// The intro plays from the root's own player and source; GameScene removes both afterwards.
 		var video = root.gameObject.AddComponent<VideoPlayer>();
@@ -107,6 +107,15 @@ public static partial class MainScene
 
 		scene.ThemeController = CoreTheme(themeObject, light, obstaclesLight, background);
 		scene.RoomController = CoreRoomController(themeObject, roomMaterial, doorsMaterial, background);
+		// As the editor's OnValidate leaves them: the room's materials and the camera background in
+		// the current state.
+		foreach (var setting in Get<MaterialSetting[]>(scene.RoomController, "_materialSettings"))
+		{
+			var color = scene.RoomController.GetCurrentState().StateColors[setting.ColorNumber].Value;
+			setting.Material.SetColor(setting.MaterialValue, color);
+			if (setting.ApplyToCameraBackgroud)
+				camera.backgroundColor = color;
+		}
 
 		var cameraController = Add<CameraController>(controllers, "CameraController");
 		scene.CameraController = cameraController;
@@ -138,12 +147,21 @@ public static partial class MainScene
 		Set(cameraController.CameraScroll, "_wallZ", CoreWallZ);
 		cameraController.DoorScroller = cameraController.gameObject.AddComponent<DoorScroller>();
 
-		// One normal checkpoint past the room's end: the room keeps the controller's current look.
 		cameraController.RoomScrollStateTransition = cameraController.gameObject.AddComponent<RoomScrollStateTransition>();
-		var scrollState = new RoomScrollState { X = 1000f, IsNormalState = true, RoomState = scene.RoomController.States[0] };
-		Set(scrollState, "_name", "Room");
-		Set(scrollState, "_on", new UnityEvent());
-		Set(cameraController.RoomScrollStateTransition, "_roomScrollStates", new[] { scrollState });
+		// The room's current look holds up to the last door; towards the About wall it blends into the
+		// last room look and the doors' looped sound fades out.
+		var states = scene.RoomController.States;
+		var scrollStates = new[]
+		{
+			new RoomScrollState { X = CoreDoorX(CoreDoorsCount - 1), IsNormalState = true, RoomState = states[0] },
+			new RoomScrollState { X = about.position.x, RoomState = states[states.Length - 1], LoopedSfxVolume = 0f }
+		};
+		for (int i = 0; i < scrollStates.Length; i++)
+		{
+			Set(scrollStates[i], "_name", i == 0 ? "Room" : "About");
+			Set(scrollStates[i], "_on", new UnityEvent());
+		}
+		Set(cameraController.RoomScrollStateTransition, "_roomScrollStates", scrollStates);
 
 		// Entering a world flashes the theme in and switches post-processing to its game profile,
 		// then settles on the level's key state; leaving it blends back to the room's look. The
@@ -155,7 +173,26 @@ public static partial class MainScene
 		cameraController.MovedToWorld.AddListener(theme.GoToNextKey);
 		cameraController.StartedMovingFromWorld.AddListener(() => scene.RoomController.StartFromWorldTransition(gameplay.TransitionTime));
 		cameraController.StartedMovingFromWorld.AddListener(() => postProcessingController.SetRoomMode(true));
-		cameraController.CubeStartedTalking.AddListener(cube.RunAfterPuzzleSpeech);
+		// It talks from the next frame, once the camera's move has ended: a move asked for during
+		// another (the way back when there is nothing to say) would be dropped.
+		cameraController.CubeStartedTalking.AddListener(() => cube.Invoke(nameof(Cube.RunAfterPuzzleSpeech), 0f));
+
+		// The first placement leaves the room's scrolling off; a room start turns it on once the intro
+		// has played. The door arrows show while the current door is out of view and bring it back.
+		Get<UnityEvent>(scene, "_videoPlayed").AddListener(() =>
+		{
+			if (cameraController.CurrentPoint == CameraPoint.Room)
+				cameraController.SetScrollEnabled(true);
+		});
+		var doorScroller = cameraController.DoorScroller;
+		foreach (var (name, showing, hiding) in new[] { ("DoorLeft", "_leftButtonShowing", "_leftButtonHiding"), ("DoorRight", "_rightButtonShowing", "_rightButtonHiding") })
+		{
+			var arrow = Add<UnityEngine.UI.Button>(cameraController.transform, name);
+			arrow.gameObject.SetActive(false);
+			arrow.onClick.AddListener(doorScroller.OnButtonPressed);
+			Get<UnityEvent>(doorScroller, showing).AddListener(() => arrow.gameObject.SetActive(true));
+			Get<UnityEvent>(doorScroller, hiding).AddListener(() => arrow.gameObject.SetActive(false));
+		}
 	}
 
 	private static float CoreDoorX(int number)
@@ -168,9 +205,16 @@ public static partial class MainScene
 		return CoreDoorX(1) - CoreDoorSpacing / 2f;
 	}
 
+	// The settings assets outlive a scene load, as assets do: what they hold in memory (GoToStory, a
+	// test jump's progress, not merged with the cloud again) reaches the reloaded scene.
+	private static SettingsController _coreSettings;
+	private static GameProgress _coreProgress;
+
 	private static SettingsController CoreSettings()
 	{
-		var settings = Asset<SettingsController>("SettingsController");
+		if (_coreSettings != null)
+			return _coreSettings;
+		var settings = _coreSettings = Asset<SettingsController>("SettingsController");
 		settings.FrameRate = 30;
 		settings.CellSize = 0.12f;
 		settings.DeskSize = 5;

@@ -13,7 +13,8 @@ public static partial class MainScene
 	/// <summary>
 	/// What each key stone introduces, per level number and key index; Level01's tutorial key, kept
 	/// outside its key list, introduces IntroducingId.Keys. Board k of level n holds the obstacles of
-	/// that level's keys 0..k. The extra Level12 has no key.
+	/// that level's keys 0..k. The endless Level11 has one key, closed again once collected
+	/// (Level11.DeskOnRemoved); the extra Level12 has none.
 	/// </summary>
 	internal static readonly IntroducingId[][] KeyIntroductions =
 	{
@@ -28,7 +29,7 @@ public static partial class MainScene
 		new[] { IntroducingId.LizardStone, IntroducingId.None },
 		new[] { IntroducingId.Portal, IntroducingId.None },
 		new[] { IntroducingId.Energy, IntroducingId.None },
-		new[] { IntroducingId.None, IntroducingId.None, IntroducingId.None },
+		new[] { IntroducingId.None },
 		new IntroducingId[0]
 	};
 
@@ -37,12 +38,22 @@ public static partial class MainScene
 	/// </summary>
 	internal const int DeskKeyPartsCount = 8;
 
+	/// <summary>
+	/// How far in front of the camera the desk stands: its 5 cells of SettingsController.CellSize fill
+	/// about half the view.
+	/// </summary>
+	private const float DeskDistance = 1.2f;
+
 	private static void BuildDesk(GameScene scene, Transform root, Transform prefabs)
 	{
 		var settings = scene.SettingsController;
 		var size = settings.DeskSize;
 
-		var desk = Add<DeskController>(root, "Desk");
+		// The desk, like the key places, stays in front of the camera (its show and hide flights
+		// start and end just behind it), so it is in view in every level's world.
+		var camera = root.Find("CameraRig/CameraPivot/Main Camera");
+		var desk = Add<DeskController>(camera, "Desk");
+		desk.transform.localPosition = new Vector3(0f, 0f, DeskDistance);
 		scene.DeskController = desk;
 		desk.Settings = settings;
 		Set(desk, "_deskSize", size);
@@ -110,10 +121,10 @@ public static partial class MainScene
 			from.Points[i].localPosition = new Vector3(0.2f * i, 0f, -0.5f);
 		}
 		scene.FromPointsController = from;
-		scene.TheFirstKeyPlace = Node(root, "TheFirstKeyPlace");
-		scene.TheFirstKeyPlace.localPosition = new Vector3(0f, 0f, -0.5f);
-		scene.KeyPlace = Node(root, "KeyPlace");
-		scene.KeyPlace.localPosition = new Vector3(0f, 0f, -0.5f);
+		scene.TheFirstKeyPlace = Node(camera, "TheFirstKeyPlace");
+		scene.TheFirstKeyPlace.localPosition = new Vector3(0f, 0f, DeskDistance / 2f);
+		scene.KeyPlace = Node(camera, "KeyPlace");
+		scene.KeyPlace.localPosition = new Vector3(0f, 0f, DeskDistance / 2f);
 
 		// Child 0 holds the tutorial board (Level01), child Number + 1 level Number's boards, one per key.
 		scene.DesksSettings = Node(root, "DesksSettings");
@@ -305,6 +316,8 @@ public static partial class MainScene
 			new ExplosionIterationSettings { FieldsMask = ExplosionFieldsMask.UseGravity, FieldsMaskConsideringParent = ExplosionFieldsMask.UseGravity, UseGravity = true }
 		};
 		Set(score, "_explosion", explosion);
+		// The popup's pieces fly by the current theme's combo settings.
+		explosion.gameObject.AddComponent<ThemedComboExplosion>();
 		var digits = new[] { Node(explosion.transform, "Digit0"), Node(explosion.transform, "Digit1") };
 		foreach (var digit in digits)
 			digit.gameObject.AddComponent<Rigidbody>().isKinematic = true;

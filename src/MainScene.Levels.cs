@@ -94,6 +94,25 @@ public static partial class MainScene
 				Set(scene.GameProgress, "_maxProgress", progress);
 			}
 		}
+		LevelFog(scene, room, root.Find("CameraRig/CameraPivot/Main Camera").gameObject);
+	}
+
+	/// <summary>
+	/// The fog of the room's and the tiles' materials follows the camera (the tiles' also the desk's
+	/// depth).
+	/// </summary>
+	private static void LevelFog(GameScene scene, Transform room, GameObject camera)
+	{
+		var theme = scene.ThemeController;
+		Set(camera.AddComponent<MaterialFogPatcherRoom>(), "_fogs", new[]
+		{
+			new MaterialFogPatcherRoom.Fog { Name = "Room", Material = room.GetComponent<MeshRenderer>().sharedMaterial, StartOrigin = 10f, EndOrigin = 40f }
+		});
+		var tiles = camera.AddComponent<MaterialFogPatcher>();
+		Set(tiles, "_desks", scene.DeskController.transform);
+		Set(tiles, "_fogs", new MaterialFogPatcher.Fog[0]);
+		Set(tiles, "_tileFogs", new[] { theme.Tile1Material, theme.Tile2Material, theme.Tile3Material, theme.KeyMaterial, theme.StoneMaterial }
+			.Select(material => new MaterialFogPatcher.Fog { Name = material.name, Material = material, StartOrigin = 5f, EndOrigin = 20f }).ToArray());
 	}
 
 	/// <summary>

@@ -49,6 +49,7 @@ public static partial class MainScene
 		{
 			UiKeySlot(manager.KeysParent, "KeySlot" + k);
 		}
+		BuildUiScreenShape(scene, root, hud, manager.KeysParent);
 		var pause = UiScreen(ui, "Pause");
 		Button back = null;
 		UiButton(hud, "Pause", () =>
@@ -148,6 +149,8 @@ public static partial class MainScene
 		// A collected key or a finished level: the level's handler and this call clean the desk
 		// together (the second call runs the cleanup); then the next board or the next puzzle.
 		manager.Key.AddListener(() => { levels.CleanDesk(); UiAfterDeskCleared(manager, desk, explanation.Bang); });
+		// The theme moves on to the next key's look.
+		manager.Key.AddListener(scene.ThemeController.GoToNextKey);
 		UnityAction levelOpened = () => { levels.CleanDesk(); UiAfterDeskCleared(manager, desk, levels.HideCollectedKeys); };
 		manager.Level.AddListener(levelOpened);
 		manager.Level1.AddListener(levelOpened);
@@ -203,6 +206,17 @@ public static partial class MainScene
 		};
 
 		BuildUiSettings(scene, ui, manager, menu, pause);
+		// The About wall's credits come in each language; LocalizedPrefabsManager shows the current one.
+		var credits = Node(root.Find("Room/About"), "Credits");
+		foreach (var code in LocalizationManager.Sources[0].LanguageCodes)
+		{
+			Node(credits, code).gameObject.AddComponent<MeshRenderer>();
+		}
+		Set(scene.LocalizedPrefabsManager, "_localizedRoots", new[] { credits });
+		// A key or a level completed on the desk plays in slow motion.
+		UnityAction sloMo = () => scene.TimeController.RunSloMo(0.3f, 0.5f);
+		scene.DeskEvents.KeyCollected.AddListener(sloMo);
+		scene.DeskEvents.LevelOpened.AddListener(sloMo);
 
 		var screenshot = UiScreen(ui, "Screenshot");
 		var sharing = screenshot.gameObject.AddComponent<ScreenshotSharing>();
@@ -218,8 +232,10 @@ public static partial class MainScene
 		var share = UiButton(screenshot, "Share", sharing.ShareButtonOnClick);
 		Set(sharing, "_shareButton", (RectTransform)share.transform);
 		Set(sharingUi, "_shareButton", share.gameObject);
-		UiButton(screenshot, "ScreenshotClose", () => screenshot.gameObject.SetActive(false));
-		UiButton(menu, "OpenScreenshot", () => screenshot.gameObject.SetActive(true));
+		// While the screen is open the room scrolls within its screenshot bounds.
+		UiButton(screenshot, "ScreenshotClose", () => { screenshot.gameObject.SetActive(false); camera.CameraScroll.SetIsScreenshotMode(false); });
+		UiButton(menu, "OpenScreenshot", () => { screenshot.gameObject.SetActive(true); camera.CameraScroll.SetIsScreenshotMode(true); });
+		UiButton(menu, "GoToAbout", camera.MoveToAbout);
 
 		var shop = UiScreen(ui, "Shop");
 		manager.ShowShop.AddListener(() => shop.gameObject.SetActive(true));
@@ -341,6 +357,44 @@ public static partial class MainScene
 				screen.gameObject.SetActive(true);
 			});
 		}
+	}
+
+	/// <summary>
+	/// The screen's shape: the key slots stand in a side bar on a landscape screen and in a bottom bar
+	/// on a portrait one (AspectRatioParent on the Hud moves them, the screen watcher lights the bar's
+	/// back); as the screen narrows the camera widens its view, the desk steps back and up over the
+	/// bottom bar and the Cube shrinks. At 16:9 all stay as built.
+	/// </summary>
+	private static void BuildUiScreenShape(GameScene scene, Transform root, Transform hud, Transform keys)
+	{
+		var side = UiAdd<Image>(hud, "KeysSide");
+		var bottom = UiAdd<Image>(hud, "KeysBottom");
+		var watcher = scene.UIScreenWatcher;
+		Get<UnityEvent>(watcher, "_onHorizontal").AddListener(() => { side.enabled = true; bottom.enabled = false; });
+		Get<UnityEvent>(watcher, "_onVertical").AddListener(() => { side.enabled = false; bottom.enabled = true; });
+		var parent = hud.gameObject.AddComponent<AspectRatioParent>();
+		parent.HorizontalParent = side.transform;
+		parent.VerticalParent = bottom.transform;
+		Set(parent, "_transforms", new[] { keys });
+
+		var camera = root.Find("CameraRig/CameraPivot/Main Camera").gameObject.AddComponent<AspectRatioCameraFieldOfView>();
+		camera.MaxHorizontalCameraFieldOfView = camera.GetComponent<Camera>().fieldOfView;
+		camera.MidSquareCameraFieldOfView = camera.MaxHorizontalCameraFieldOfView + 5f;
+		camera.MinVerticalCameraFieldOfView = camera.MaxHorizontalCameraFieldOfView + 10f;
+		var desk = scene.DeskController.transform;
+		var deskY = desk.gameObject.AddComponent<AspectRatioY>();
+		deskY.MaxHorizontalY = desk.localPosition.y;
+		deskY.MidSquareY = deskY.MaxHorizontalY + 0.05f;
+		deskY.MinVerticalY = deskY.MaxHorizontalY + 0.1f;
+		var deskZ = desk.gameObject.AddComponent<AspectRatioZ>();
+		deskZ.MaxHorizontalZ = desk.localPosition.z;
+		deskZ.MidSquareZ = deskZ.MaxHorizontalZ * 1.3f;
+		deskZ.MinVerticalZ = deskZ.MaxHorizontalZ * 1.7f;
+		deskZ.MinMinVerticalZ = deskZ.MaxHorizontalZ * 2f;
+		var cube = root.Find("Cube").gameObject.AddComponent<AspectRatioScaler>();
+		cube.MaxHorizontalScale = cube.transform.localScale.x;
+		cube.MidSquareScale = cube.MaxHorizontalScale * 0.85f;
+		cube.MinVerticalScale = cube.MaxHorizontalScale * 0.7f;
 	}
 
 	private static Transform UiNode(Transform parent, string name)

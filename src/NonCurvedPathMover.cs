@@ -12,6 +12,7 @@ public class NonCurvedPathMover : MonoBehaviour
 
     private int _currentPoint;
     private float _totalPathLength;
+    private float _sCurveFactorsSum;
 	
     public void Move(Vector3[] path, GameObject gameObject, System.Collections.Hashtable hash, string onComplete, GameObject onCompleteTarget, UnityEvent[] events = null)
     {
@@ -42,12 +43,9 @@ public class NonCurvedPathMover : MonoBehaviour
 
         if (hash.ContainsKey("time"))
         {
-            var segmentLength = GetSegmentLength(_currentPoint);
-            var factor = segmentLength / _totalPathLength;
-            // The segment's share of the path bends the time: 0.5 gives 0.5, 1 gives 1, and 0.25
-            // gives 0.4375. "time" must be a boxed float for the cast.
-            var sCurveFactor = 4 * Mathf.Pow(factor - 0.5f, 3) + 0.5f;
-            hash["time"] = ((float)hash["time"]) * sCurveFactor;
+            // The segment's share of the path bends its share of the time, and the shares add up
+            // to the whole time. "time" must be a boxed float for the cast.
+            hash["time"] = ((float)hash["time"]) * GetSCurveFactor(_currentPoint) / _sCurveFactorsSum;
         }
 		
         if (_path.Length > _currentPoint + 1)
@@ -79,6 +77,20 @@ public class NonCurvedPathMover : MonoBehaviour
         {
             _totalPathLength += GetSegmentLength(i);
         }
+        _sCurveFactorsSum = 0;
+        for (var i = 0; i < _path.Length; i++)
+        {
+            _sCurveFactorsSum += GetSCurveFactor(i);
+        }
+    }
+
+    /// <summary>
+    /// A segment's share of the path, bent: 0.5 gives 0.5, 1 gives 1, and 0.25 gives 0.4375.
+    /// </summary>
+    private float GetSCurveFactor(int pointNumber)
+    {
+        var factor = GetSegmentLength(pointNumber) / _totalPathLength;
+        return 4 * Mathf.Pow(factor - 0.5f, 3) + 0.5f;
     }
 
     private float GetSegmentLength(int pointNumber)

@@ -26,9 +26,13 @@ public class PhantomSkin : MainGameplayTileSkin
     {
         var afterMove = AfterMoveResult.None;
 
+        // The countdown reports its last state (1 on the jump) before a new count is drawn.
+        --PhantomCounter;
+        InvokeStateEvent();
+
         // The particles are parented to the current cell, so they play where the phantom left
         // rather than following it.
-        if (--PhantomCounter <= 0)
+        if (PhantomCounter <= 0)
         {
             SetPhantomMoves();
             
@@ -39,7 +43,6 @@ public class PhantomSkin : MainGameplayTileSkin
             afterMove = AfterMoveResult.MoveToEmptyCell;
         }
 
-        InvokeStateEvent();
         return afterMove;
     }
 

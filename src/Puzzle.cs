@@ -541,12 +541,11 @@ public class Puzzle : MonoBehaviour
             return;
         }
 
-        // Progress t is measured from the last context only, as the ratio of squared distances,
-        // and is then shared by all moving keys. For example, halfway along the path gives t =
-        // 0.25, not 0.5.
+        // Progress t is measured from the last context only, as the ratio of distances, and is then
+        // shared by all moving keys. For example, halfway along the path gives t = 0.5.
         var context = _deskController.MovingContexts[--i];
-        var dstFwSignedDistance = (context.DstPos - context.SrcPos).sqrMagnitude;
-        var tileFwSignedDistance = (context.Tile.MyTransform.localPosition - context.SrcPos).sqrMagnitude;
+        var dstFwSignedDistance = (context.DstPos - context.SrcPos).magnitude;
+        var tileFwSignedDistance = (context.Tile.MyTransform.localPosition - context.SrcPos).magnitude;
         var t = tileFwSignedDistance / dstFwSignedDistance;
         float intensity = context.Tile.PuzzleElement.UpdateOverTargetIntencity(t);
         if (intensity > audioIntensity)

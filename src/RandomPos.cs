@@ -15,7 +15,6 @@ public class RandomPos : MonoBehaviour {
     {
         thisTransform = transform;
         startPosition = transform.position;
-        StartCoroutine(update());
     }
  
     void OnEnable()

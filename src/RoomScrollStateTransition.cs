@@ -131,8 +131,8 @@ public class RoomScrollStateTransition : MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns the first checkpoint whose X exceeds the camera x; past the last checkpoint it falls
-    /// back to 0, not the last index.
+    /// Returns the first checkpoint whose X exceeds the camera x; past the last checkpoint, the last
+    /// one.
     /// </summary>
     int GetStateNumber() {
         var x = _camera.transform.position.x;
@@ -140,7 +140,7 @@ public class RoomScrollStateTransition : MonoBehaviour {
             if(x < _roomScrollStates[i].X) return i;
         }
 
-        return 0;
+        return _roomScrollStates.Length - 1;
     }
 
     public bool IsDisabled {

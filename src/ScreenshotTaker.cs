@@ -45,8 +45,9 @@ public class ScreenshotTaker : MonoBehaviour
 		Destroy(renderTexture);
 
 		var path = Path.Combine(Application.persistentDataPath, _fileName);
-		File.WriteAllBytes(path, texture.EncodeToPNG());
-		Debug.Log("[file] " + path);
+		var png = texture.EncodeToPNG();
+		File.WriteAllBytes(path, png);
+		Debug.Log("[file] " + path + " written (" + png.Length + " bytes)");
 
 		result.Texture = texture;
 		result.Path = path;

@@ -13,6 +13,7 @@ public class SteamAchievementProvider : MonoBehaviour, IAchievementProvider
 		var achievement = "grp.kensho.Level" + levelNumber;
 
 		var result = SteamUserStats.SetAchievement(achievement);
+		SteamUserStats.StoreStats();
 	}
 
 	public void ShowAchievements()

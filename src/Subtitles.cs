@@ -187,6 +187,14 @@ public class Subtitles : MonoBehaviour
         _deskController = SceneSingleton<GameScene>.Instance.DeskController;
         _cameraScroll = SceneSingleton<GameScene>.Instance.CameraController.CameraScroll;
         _uiManager = SceneSingleton<GameScene>.Instance.UIManager;
+
+        _allEvents = new[] { _lookAt, _positions, _camera, _deerLookAtAndPositions, _cubeEmotions, _cubeEyes, _cubeNoise, _bird,
+            _level1Events, _level2Events, _level3Events, _level4Events, _level5Events, _level6Events, _level7Events,
+            _level8Events, _level9Events, _level10Events, _level11Events, _specialEvents };
+        _speechEventRegex = new Regex(SpeechEventRegexPattern);
+        _currentSpeechEvents = new List<SpeechEvent>();
+        _textFade = _subBottom.GetComponent<TextFade>();
+        _textFade.SymbolStartedFading += TextFadeInOnSymbolStartedFading;
     }
 
     public bool IsSpeaking
@@ -357,9 +365,7 @@ public class Subtitles : MonoBehaviour
         while (_speechEventRegex.IsMatch(_nextPhrase))
         {
             var openTagPosition = _nextPhrase.IndexOf(SpeechEventOpenTag);
-            // Uses the first '<' and first '>'; the regex match only guarantees that some tag
-            // exists.
-            var closeTagPosition = _nextPhrase.IndexOf(SpeechEventCloseTag);
+            var closeTagPosition = _nextPhrase.IndexOf(SpeechEventCloseTag, openTagPosition);
 
             var eventId = _nextPhrase.Substring(openTagPosition, closeTagPosition - openTagPosition + 1);
             _nextPhrase = _nextPhrase.Remove(openTagPosition, eventId.Length);

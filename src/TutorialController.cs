@@ -3,9 +3,10 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Tutorials tied to game progress values. Preparing one for the current progress makes WillShow
-/// true (the desk then starts fresh instead of from a saved map); running it fires its event and
-/// clears WillShow.
+/// Tutorials tied to game progress values, while SettingsController.Tutorial is on. Preparing one
+/// for the current progress makes WillShow true (the desk then starts fresh instead of from a saved
+/// map); running it fires its event and clears WillShow. The saved progress passing a tutorial's
+/// value is what keeps it from coming again.
 /// </summary>
 public class TutorialController : MonoBehaviour
 {
@@ -26,7 +27,7 @@ public class TutorialController : MonoBehaviour
 	public bool PrepareTutorialForCurrentProgressIfNeeded()
 	{
 		var progress = GameScene.Instance.GameProgress.Progress;
-		_preparedTutorial = Array.Find(_tutorials, t => t.Progress == progress);
+		_preparedTutorial = GameScene.Instance.SettingsController.Tutorial ? Array.Find(_tutorials, t => t.Progress == progress) : null;
 		return WillShow;
 	}
 

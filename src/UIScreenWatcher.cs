@@ -19,10 +19,12 @@ public class UIScreenWatcher : UIBehaviour
   protected override void OnEnable()
   {
     base.OnEnable();
-    // OnEnable always invokes the orientation events, and RecalculateScreen may invoke them too
-    // when the type differs from the stored one, so listeners should tolerate repeated calls.
+    // The orientation event fires once: from RecalculateScreen when the type differs from the
+    // stored one, else here.
+    var screenType = ScreenType;
     RecalculateScreen();
-    InvokeEvents();
+    if (screenType == ScreenType)
+      InvokeEvents();
   }
 
   protected override void OnDisable()

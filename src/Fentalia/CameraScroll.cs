@@ -185,7 +185,7 @@ namespace Fentalia
                     meanSpeed += speed;
                     lastSpeed = speed;
                 }
-                meanSpeed /= _speedFramesCount;
+                meanSpeed /= _speedQueue.Count;
 
                 var minScrollX = GetMinScrollX();
                 var maxScrollX = GetMaxScrollX();

@@ -23,7 +23,7 @@ namespace Fentalia
 	public delegate void EventHandler<TSender, TArgs>(TSender sender, TArgs args);
 
 	/// <summary>
-	/// Each member is a single bit except Explosion, so masks can combine them freely.
+	/// Each member is a single bit, so masks can combine them freely.
 	/// </summary>
 	[Flags]
 	public enum ExplosionFieldsMask
@@ -33,10 +33,9 @@ namespace Fentalia
 		Drag = 0x4,
 		AngularDrag = 0x8,
 		/// <summary>
-		/// Explosion spans two bits, 0x10 and 0x20, matching the ExplosionForce and ExplosionRadius
-		/// pair below; (mask &amp; Explosion) != 0 is true when either bit is set.
+		/// One bit for the ExplosionForce and ExplosionRadius pair below.
 		/// </summary>
-		Explosion = 0x30,
+		Explosion = 0x10,
 		ForceImpulse = 0x40,
 		TorqueImpulse = 0x80,
 		ConstantForce = 0x100,

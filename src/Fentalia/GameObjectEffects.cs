@@ -179,10 +179,8 @@ namespace Fentalia {
 		/// </summary>
 		public void SetupCloneFrom( GameObjectEffects other ) {
 			// Start is skipped on a clone so it doesn't spawn a second copy over the adopted
-			// children; a disabled component never gets the flag.
-			if ( enabled ) {
-				_isCloning = true;
-			}
+			// children.
+			_isCloning = true;
 
 			for ( int i = 0; i < EffectContexts.Length; i++ ) {
 				var otherEc = other.EffectContexts[i];

@@ -31,8 +31,7 @@ namespace Fentalia
 		}
 
 		/// <summary>
-		/// Reschedules itself through Invoke after each play. Stop takes effect at the next
-		/// scheduled call, which returns early here.
+		/// Reschedules itself through Invoke after each play; Stop cancels the scheduled call.
 		/// </summary>
 		private void DoPlay()
 		{
@@ -53,6 +52,7 @@ namespace Fentalia
 		public void Stop()
 		{
 			_isPlaying = false;
+			CancelInvoke("DoPlay");
 		}
 
 	}

@@ -31,10 +31,8 @@ namespace Fentalia
     void OnEnable()
     {
       // Brings the on and off events back in line with the toggle's state each time this component
-      // is enabled.
+      // is enabled; SetIsOn also subscribes to the toggle's changes.
       SetIsOn(_toggle.isOn);
-      // Subscribed only while enabled, so a disabled component ignores toggle changes.
-      AddOnValueChangedListener();
     }
     
     [UsedImplicitly]

@@ -386,7 +386,7 @@ namespace UnityEngine
 
 		// ---- the frame ----
 
-		// Time and input, queued scene loads, Start, FixedUpdate steps, Update, coroutines, Invoke, LateUpdate,
+		// Time and input, queued scene loads, Start, FixedUpdate steps, Update, coroutines, Invoke, LateUpdate, OnGUI,
 		// end-of-frame coroutines, then the destroys that are due.
 		internal static void Frame(float deltaTime)
 		{
@@ -405,6 +405,7 @@ namespace UnityEngine
 			Coroutine.Resume(Coroutine.AfterUpdate);
 			RunInvokes();
 			RunMessage(1);
+			RunMessage(3);
 			Coroutine.Resume(Coroutine.EndOfFrame);
 			RunDestroys();
 		}
@@ -432,14 +433,14 @@ namespace UnityEngine
 			}
 		}
 
-		// 0 = Update, 1 = LateUpdate, 2 = FixedUpdate: for started components that are enabled and active.
+		// 0 = Update, 1 = LateUpdate, 2 = FixedUpdate, 3 = OnGUI: for started components that are enabled and active.
 		static void RunMessage(int which)
 		{
 			int count = Components.Count;
 			for (int i = 0; i < count; i++)
 			{
 				Component c = Components[i];
-				MethodInfo m = which == 0 ? c.m_Messages.Update : which == 1 ? c.m_Messages.LateUpdate : c.m_Messages.FixedUpdate;
+				MethodInfo m = which == 0 ? c.m_Messages.Update : which == 1 ? c.m_Messages.LateUpdate : which == 2 ? c.m_Messages.FixedUpdate : c.m_Messages.OnGUI;
 				if (m != null && c.m_Started && c.m_OnEnableCalled && !c.m_Destroyed)
 				{
 					MessageTable.Call(c, m, null);

@@ -1,4 +1,4 @@
-// Host-only control of the engine stand-in (not a Unity API): scenes, frames, input, clicks, screen size, reset, log.
+// Host-only control of the engine stand-in (not a Unity API): scenes, frames, input, clicks, typing, screen size, reset, log.
 using System;
 
 namespace UnityEngine
@@ -118,6 +118,20 @@ namespace UnityEngine
 				clicked = true;
 			}
 			return clicked;
+		}
+
+		// A typed line: the focused input field's text becomes it. False when no input field has the focus.
+		public static bool TypeText(string text)
+		{
+			foreach (Component c in EngineLoop.Components.ToArray())
+			{
+				if (c is UI.InputField field && !c.m_Destroyed && field.isFocused)
+				{
+					field.text = text;
+					return true;
+				}
+			}
+			return false;
 		}
 
 		// The display and the window both get this size.

@@ -12,7 +12,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, MessageTable> s_Tables = new Dictionary<Type, MessageTable>();
 		static readonly Dictionary<(Type, string, Type, bool), MethodInfo> s_ByValue = new Dictionary<(Type, string, Type, bool), MethodInfo>();
 
-		public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
+		public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnGUI;
 
 		public static MessageTable For(Type type)
 		{
@@ -27,7 +27,8 @@ namespace UnityEngine
 					LateUpdate = Find(type, "LateUpdate", Type.EmptyTypes),
 					FixedUpdate = Find(type, "FixedUpdate", Type.EmptyTypes),
 					OnDisable = Find(type, "OnDisable", Type.EmptyTypes),
-					OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes)
+					OnDestroy = Find(type, "OnDestroy", Type.EmptyTypes),
+					OnGUI = Find(type, "OnGUI", Type.EmptyTypes)
 				};
 				s_Tables[type] = table;
 			}

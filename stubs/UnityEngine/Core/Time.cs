@@ -57,14 +57,16 @@ namespace UnityEngine
 
 		public static int captureFramerate { get; set; }
 
+		// With a capture frame rate, game time steps 1/captureFramerate a frame, whatever the frame really took.
 		internal static void Advance(float dt)
 		{
 			s_Frame++;
+			s_Realtime += dt;
+			dt = captureFramerate > 0 ? 1f / captureFramerate : dt;
 			s_UnscaledDelta = dt;
 			s_Delta = dt * s_TimeScale;
 			s_Time += s_Delta;
 			s_Unscaled += dt;
-			s_Realtime += dt;
 		}
 
 		// One more fixed step fits into the time passed; a zero step runs none.

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem (current = first enabled one, selection)
-// and BaseEventData.
+// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem (current = first enabled one, selection,
+// the first selected object selected at start) and BaseEventData.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -61,6 +61,9 @@ namespace UnityEngine.EventSystems
 
 		public GameObject currentSelectedGameObject { get { return _selected; } }
 
+		// Selected when the event system starts.
+		public GameObject firstSelectedGameObject { get; set; }
+
 		public void SetSelectedGameObject(GameObject selected)
 		{
 			SetSelectedGameObject(selected, new BaseEventData(this));
@@ -89,6 +92,13 @@ namespace UnityEngine.EventSystems
 		{
 			base.OnEnable();
 			Enabled.Add(this);
+		}
+
+		protected override void Start()
+		{
+			base.Start();
+			if (firstSelectedGameObject != null)
+				SetSelectedGameObject(firstSelectedGameObject);
 		}
 
 		protected override void OnDisable()

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.ParticleSystem (Unity engine): main and emission modules writing through to the system,
-// the legacy properties, and a simple simulation (emission by rate while playing, particles move by velocity and die).
+// the legacy properties, and a simple simulation (emission by rate while playing, particles move by velocity and die;
+// with external forces on, wind zones accelerate them).
 using System;
 using System.Collections.Generic;
 
@@ -42,6 +43,7 @@ namespace UnityEngine
 		[SerializeField] private float _simulationSpeed = 1f;
 		[SerializeField] private bool _emissionEnabled = true;
 		[SerializeField] private MinMaxCurve _rateOverTime = new MinMaxCurve(10f);
+		[SerializeField] private bool _externalForces;
 
 		private readonly List<Particle> _particles = new List<Particle>();
 		private bool _playing;
@@ -160,10 +162,17 @@ namespace UnityEngine
 						_emitting = false;
 				}
 			}
+			Vector3 wind = Vector3.zero;
+			if (_externalForces)
+			{
+				foreach (WindZone zone in FindObjectsOfType<WindZone>())
+					wind += zone.transform.rotation * Vector3.forward * zone._windMain;
+			}
 			for (int i = _particles.Count - 1; i >= 0; i--)
 			{
 				Particle particle = _particles[i];
 				particle.remainingLifetime -= dt;
+				particle.velocity += wind * dt;
 				if (particle.remainingLifetime <= 0f)
 				{
 					_particles.RemoveAt(i);

@@ -102,7 +102,9 @@ namespace UnityEngine
 		[field: SerializeField] public Mesh sharedMesh { get; set; }
 	}
 
+	// Directional wind along the zone's forward axis, pushing particle systems whose external forces are on.
 	public class WindZone : Component
 	{
+		[SerializeField] internal float _windMain = 1f;
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI (Unity UI): graphics keep colour, text, sprite and fill; Button and Toggle fire their
-// events (also when the host clicks them); InputField keeps text and focus; layout components keep their settings.
+// events (also when the host clicks them); InputField keeps text and focus (a click focuses it, Enter ends the edit);
+// layout components keep their settings.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -118,7 +119,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class InputField : Selectable
+	public class InputField : Selectable, IHostClickable
 	{
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string>
@@ -157,6 +158,21 @@ namespace UnityEngine.UI
 		{
 			DeactivateInputField();
 			base.OnDeselect(eventData);
+		}
+
+		// A single-line field ends its edit with Enter, once the key is released.
+		private void Update()
+		{
+			if (_focused && (Input.GetKeyUp(KeyCode.Return) || Input.GetKeyUp(KeyCode.KeypadEnter)))
+				DeactivateInputField();
+		}
+
+		// A click selects the field and focuses it.
+		void IHostClickable.HostClick()
+		{
+			if (EventSystem.current != null)
+				EventSystem.current.SetSelectedGameObject(gameObject);
+			ActivateInputField();
 		}
 	}
 
