@@ -230,6 +230,8 @@ public static partial class MainScene
 		var settings = Asset<GameplaySettings>("GameplaySettings");
 		settings.ProgressLevel0Start = 4;
 		settings.ProgressLevel0End = 6;
+		// A key part left unmatched this many moves is annihilated (0 would switch it off).
+		settings.AnnihilationCounter = 20;
 		settings.KeyMoveToInFrontOfCameraCurve = CoreCurve(0f, 1f);
 		settings.KeyMoveToAimCurve = CoreCurve(0f, 1f);
 		settings.KeyPartMoveCurve = CoreCurve(0f, 1f);

@@ -13,8 +13,6 @@ namespace Game.Tests
 			var folder = TestGame.NewFolder();
 			File.WriteAllText(Path.Combine(folder, "prefs.json"),
 				"{\"int\":{\"GameProgress.Progress\":" + progress + ",\"PlayerPrefsVersion\":2" + prefs + "}}");
-			// A static, as fresh as at a program's start (an earlier test may have ended mid-move or paused).
-			Fentalia.ButtonClickController.IsEnabled = true;
 			return TestGame.Start(folder);
 		}
 

@@ -17,9 +17,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Deals a known board through the game's saved tile map (the board group's settings apply, no
-		/// key parts are made): rows of the example's letters (A B C tiles, a b c key parts, S X V H F L
-		/// stones, t e i o # obstacle cells).
+		/// Deals a known board through the game's saved tile map (the board group's settings apply; new
+		/// key parts are off until the first tutorial's match turns them on): rows of the example's
+		/// letters (A B C tiles, a b c key parts, S X V H F L stones, t e i o # obstacle cells).
 		/// </summary>
 		internal static DeskController Deal(GameScene scene, int group, params string[] rows)
 		{

@@ -96,7 +96,7 @@ namespace Game.Tests
 			TestGame.Start(TestGame.NewFolder());
 			var values = new List<float>();
 			var node = Node<RandomInt>("_range", new Fentalia.RangeInt(2, 4));
-			Get<UnityEvent<float>>(node, "_outputEvent").AddListener(values.Add);
+			MainScene.Get<UnityEvent<float>>(node, "_outputEvent").AddListener(values.Add);
 			Host.Frame(TestGame.FrameTime);
 			Assert.Single(values);
 			for (int i = 0; i < 200; i++)
@@ -176,7 +176,7 @@ namespace Game.Tests
 			TestGame.Start(TestGame.NewFolder());
 			var node = Node<StoppableFloatFilter>("_speed", 2f);
 			var values = new List<float>();
-			Get<UnityEvent<float>>(node, "_outputEvent").AddListener(values.Add);
+			MainScene.Get<UnityEvent<float>>(node, "_outputEvent").AddListener(values.Add);
 			node.input = 1f;
 			TestGame.Run(0.5f);
 			Assert.InRange(values.Last(), 0.6f, 0.66f);
@@ -202,7 +202,7 @@ namespace Game.Tests
 			var target = Effect<AnimationEvents>(e =>
 			{
 				e.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip("Idle", 1f), second);
-				Set(e, "_events", new[] { Event(() => fired.Add("launched")) });
+				MainScene.Set(e, "_events", new[] { Event(() => fired.Add("launched")) });
 			}).GetComponent<Animator>();
 
 			var main = new AnimationClip("Main", 1f);
@@ -212,10 +212,10 @@ namespace Game.Tests
 			Effect<AnimationEvents>(e =>
 			{
 				e.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(main);
-				Set(e, "_events", new[] { Event(() => fired.Add("0")), Event(() => fired.Add("1")) });
+				MainScene.Set(e, "_events", new[] { Event(() => fired.Add("0")), Event(() => fired.Add("1")) });
 				var patcher = e.gameObject.AddComponent<AnimatorParameterPatcher>();
-				Set(patcher, "_animator", target);
-				Set(patcher, "_parameter", "Level");
+				MainScene.Set(patcher, "_animator", target);
+				MainScene.Set(patcher, "_parameter", "Level");
 				e.gameObject.AddComponent<AnimationLauncher>().Animators = new List<Animator> { target };
 			});
 			TestGame.Run(0.5f);
@@ -245,7 +245,7 @@ namespace Game.Tests
 			TestGame.Start(TestGame.NewFolder());
 			var wind = Effect<RigidbodyParticleWind>(e =>
 			{
-				Set(e.GetComponent<ParticleSystem>(), "_externalForces", true);
+				MainScene.Set(e.GetComponent<ParticleSystem>(), "_externalForces", true);
 				e.gameObject.AddComponent<Rigidbody>().useGravity = false;
 			});
 			new GameObject("Wind").AddComponent<WindZone>();
@@ -285,7 +285,7 @@ namespace Game.Tests
 			TestGame.Start(TestGame.NewFolder());
 			var flower = new GameObject("Flower").transform;
 			flower.localScale = new Vector3(2f, 2f, 2f);
-			var blooming = Effect<Blooming>(e => Set(e, "_flowers", new[] { new BloomingFlower { Transform = flower, Start = 0.2f, End = 0.6f } }));
+			var blooming = Effect<Blooming>(e => MainScene.Set(e, "_flowers", new[] { new BloomingFlower { Transform = flower, Start = 0.2f, End = 0.6f } }));
 			Assert.False(flower.gameObject.activeSelf);
 			blooming.State = 0.4f;
 			Assert.True(flower.gameObject.activeSelf);
@@ -327,7 +327,7 @@ namespace Game.Tests
 			var controller = Effect<EmotionController>(e =>
 			{
 				e.Emotions = new[] { emotion };
-				Set(e, "_particlesParent", e.transform);
+				MainScene.Set(e, "_particlesParent", e.transform);
 				e.gameObject.AddComponent<Animator>();
 			});
 
@@ -373,7 +373,7 @@ namespace Game.Tests
 			var click = Effect<ColliderClick>(e =>
 			{
 				e.gameObject.AddComponent<BoxCollider>();
-				Get<UnityEvent>(e, "_event").AddListener(() => clicks++);
+				MainScene.Get<UnityEvent>(e, "_event").AddListener(() => clicks++);
 			});
 			Host.Click(click.name);
 			scene.UIManager.TransitToPauseSnapshot();
@@ -405,7 +405,7 @@ namespace Game.Tests
 			go.SetActive(false);
 			var node = go.AddComponent(type);
 			for (int i = 0; i < fields.Length; i += 2)
-				Set(node, (string)fields[i], fields[i + 1]);
+				MainScene.Set(node, (string)fields[i], fields[i + 1]);
 			go.SetActive(true);
 			return node;
 		}
@@ -443,31 +443,6 @@ namespace Game.Tests
 		private static void Call(object target, string method)
 		{
 			target.GetType().GetMethod(method).Invoke(target, null);
-		}
-
-		private static void Set(object target, string field, object value)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-				{
-					info.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
-		private static T Get<T>(object target, string field)
-		{
-			for (var type = target.GetType(); type != null; type = type.BaseType)
-			{
-				var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-					return (T)info.GetValue(target);
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 	}
 }

@@ -27,6 +27,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(folder, "data"));
 			Environment.SetEnvironmentVariable("GAME_STEAM_CLOUD_DIR", Path.Combine(folder, "cloud"));
 			Host.Reset();
+			// A static of the game's that a new process starts with.
+			Fentalia.ButtonClickController.IsEnabled = true;
 			MainScene.Register();
 			Host.LoadScene(MainScene.Name);
 			Host.Run(seconds, FrameTime);
