@@ -343,7 +343,13 @@ public static partial class MainScene
 			("LinkWebsite", urls.OpenFentaliaWebsite), ("LinkShop", urls.OpenShop), ("LinkMusic", urls.OpenMusic),
 			("LinkInstagram", urls.OpenInstagram), ("LinkTwitter", urls.OpenTwitter), ("LinkFacebook", urls.OpenFacebook),
 			("LinkVk", urls.OpenVk), ("LinkLanguagesEmail", urls.WriteLanguagesEmail), ("Rate", scene.AppRater.Rate),
-			("SettingsClose", () => screen.gameObject.SetActive(false))
+			("SettingsClose", () => screen.gameObject.SetActive(false)),
+			// A new game: the next game number, progress from the start, the scene loaded again.
+			("RestartGame", () =>
+			{
+				scene.GameProgress.RestartGame();
+				UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+			})
 		};
 		foreach (var (name, action) in links)
 		{

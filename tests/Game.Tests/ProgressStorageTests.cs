@@ -26,11 +26,11 @@ namespace Game.Tests
 			scene = TestGame.Start(folder);
 			Assert.Equal(10, scene.GameProgress.Progress);
 
-			scene.GameProgress.RestartGame();
+			Host.Click("OpenSettings");
+			Host.Click("RestartGame");
 			Assert.Equal(new[] { 0, 1 }, Cloud(folder));
 			Assert.Equal(1, scene.GameProgress.GameNumber);
 
-			Host.Click("OpenSettings");
 			Host.Click("SyncToggle");
 			scene.LevelController.SetGameProgressForTestImmediate(15);
 			Assert.Equal(new[] { 0, 1 }, Cloud(folder));
