@@ -458,6 +458,13 @@ public class DeskController : MonoBehaviour
 
 	private bool AfterMove()
 	{
+		// A blocked puzzle key press nudged the keys forward: they spring back as a blocked swipe does.
+		if (_isNoMove)
+		{
+			ReturnTiles();
+			return false;
+		}
+
 		CellsAfterMove();
 		ProcessTilesAfterMove();
 		Moved.Notify(this);

@@ -91,6 +91,9 @@ namespace Game.Tests
 			TestGame.Run(1f);
 			Assert.Equal(".0..|..#.|..1.|....", Board(desk));
 			Assert.All(desk.Tiles, tile => Assert.True(Vector3.Distance(tile.Cell.transform.localPosition, tile.transform.localPosition) < 1e-4f));
+			Press(KeyCode.UpArrow);
+			Assert.Equal(".0..|..#.|..1.|....", Board(desk));
+			Assert.All(desk.Tiles, tile => Assert.True(Vector3.Distance(tile.Cell.transform.localPosition, tile.transform.localPosition) < 1e-4f));
 			Assert.Equal(0f, hum.volume);
 			Assert.False(puzzle.IsPassed);
 
