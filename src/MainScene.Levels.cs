@@ -30,6 +30,20 @@ public static partial class MainScene
 		hum.volume = 0f;
 
 		var room = root.Find("Room");
+		// The room's look: "Level" n plays "RoomLevel{n}", whose event sets room state n.
+		var looks = new AnimationClip[LevelsCount];
+		for (var n = 0; n < LevelsCount; n++)
+		{
+			looks[n] = new AnimationClip("RoomLevel" + n, 0f);
+			looks[n].AddEvent(new AnimationEvent { functionName = "SetCurrentState", intParameter = n, floatParameter = scene.GameplaySettings.TransitionTime });
+		}
+		var lookController = new RuntimeAnimatorController(looks);
+		for (var n = 0; n < LevelsCount; n++)
+		{
+			lookController.AddTransition("Level", n, looks[n].name);
+		}
+		room.gameObject.AddComponent<RoomControllerLauncher>();
+		room.gameObject.AddComponent<Animator>().runtimeAnimatorController = lookController;
 		Set(controller, "_room", room.gameObject);
 		Set(controller, "_animatorsToSetLevel", room.GetComponentsInChildren<Animator>(true));
 		Set(controller, "_levelParameter", "Level");
@@ -66,6 +80,8 @@ public static partial class MainScene
 			level.LockedButton = locked;
 			Get<UnityEvent>(level, "_locked").AddListener(() => locked.gameObject.SetActive(true));
 			Get<UnityEvent>(level, "_unlocked").AddListener(() => locked.gameObject.SetActive(false));
+			// A passed puzzle moves the room's look on to its level.
+			Get<UnityEvent>(level, "_puzzlePassed").AddListener(controller.SetAnimatorsParameter);
 
 			// The puzzle is solved with the keys of the level before.
 			var puzzleKeys = n == 0 ? 0 : KeyIntroductions[n - 1].Length;

@@ -190,5 +190,21 @@ namespace Game.Tests
 			TestGame.Run(3f);
 			Assert.Equal(0, scene.ExplodedPiecesRoot.childCount);
 		}
+
+		[Fact]
+		public void TheRoomLookFollowsTheLevelAfterStartAndAfterAPassedPuzzle()
+		{
+			// Progress 14: level 2's puzzle unpassed: the room shows level 1's look until it passes.
+			var scene = CameraTests.StartAt(14);
+			var levels = scene.LevelController;
+			Assert.Equal(1, levels.AnimatorLevelNumber);
+			Assert.Equal(1, scene.RoomController.StateNumber);
+			Host.Click("PuzzleButton2");
+			TestGame.Run(6);
+			levels.SkipCurrentPassingPuzzleForTest();
+			TestGame.Run(10);
+			Assert.Equal(2, levels.AnimatorLevelNumber);
+			Assert.Equal(2, scene.RoomController.StateNumber);
+		}
 	}
 }

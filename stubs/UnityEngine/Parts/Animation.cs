@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator and animation events (Unity engine): the Animator keeps parameters and the current
 // state per layer; a state whose name matches a clip of its controller runs that clip's time and fires its events by
-// method name on the object's scripts, as Unity does. Clips carry no curves: nothing moves.
+// method name on the object's scripts, as Unity does. Clips carry no curves: nothing moves. A controller's transitions
+// "integer parameter equals value -> state" play their state when SetInteger gives that value.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,6 +71,7 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		private readonly AnimationClip[] _clips;
+		private readonly List<(int parameter, int value, string state)> _transitions = new List<(int, int, string)>();
 
 		// Host-side: a controller whose states are its clips, named as the clips; the first is the default state.
 		public RuntimeAnimatorController(params AnimationClip[] clips)
@@ -78,6 +80,17 @@ namespace UnityEngine
 		}
 
 		public AnimationClip[] animationClips { get { return (AnimationClip[])_clips.Clone(); } }
+
+		// Host-side: an Any State transition to the state when the integer parameter equals the value.
+		public void AddTransition(string parameter, int value, string state)
+		{
+			_transitions.Add((Animator.StringToHash(parameter), value, state));
+		}
+
+		internal string Transition(int parameter, int value)
+		{
+			return _transitions.FirstOrDefault(t => t.parameter == parameter && t.value == value).state;
+		}
 
 		internal AnimationClip Find(int hash)
 		{
@@ -158,7 +171,14 @@ namespace UnityEngine
 		public void ResetTrigger(int id) { _parameters[id] = false; }
 		public void SetBool(string name, bool value) { _parameters[StringToHash(name)] = value; }
 		public bool GetBool(string name) { return Get(StringToHash(name), false); }
-		public void SetInteger(string name, int value) { _parameters[StringToHash(name)] = value; }
+		public void SetInteger(string name, int value)
+		{
+			int id = StringToHash(name);
+			_parameters[id] = value;
+			string state = _controller != null ? _controller.Transition(id, value) : null;
+			if (state != null)
+				Play(state, 0);
+		}
 		public int GetInteger(string name) { return Get(StringToHash(name), 0); }
 		public void SetFloat(string name, float value) { _parameters[StringToHash(name)] = value; }
 		public float GetFloat(string name) { return Get(StringToHash(name), 0f); }
