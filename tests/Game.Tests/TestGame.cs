@@ -27,6 +27,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(folder, "data"));
 			Environment.SetEnvironmentVariable("GAME_STEAM_CLOUD_DIR", Path.Combine(folder, "cloud"));
 			Host.Reset();
+			// The same draws on every run, so a test does not depend on luck.
+			UnityEngine.Random.InitState(1);
 			// A static of the game's that a new process starts with.
 			Fentalia.ButtonClickController.IsEnabled = true;
 			MainScene.Register();
