@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Fentalia;
 using UnityEngine;
 using UnityEngine.Events;
@@ -160,8 +159,7 @@ namespace Game.Tests
 			var events = new List<string>();
 			foreach (var name in new[] { "_onHorizontal", "_onVertical" })
 			{
-				var field = typeof(UIScreenWatcher).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-				((UnityEvent)field.GetValue(watcher)).AddListener(() => events.Add(name));
+				MainScene.Get<UnityEvent>(watcher, name).AddListener(() => events.Add(name));
 			}
 			return events;
 		}

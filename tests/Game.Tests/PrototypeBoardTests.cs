@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Fentalia;
 using UnityEngine;
 using Xunit;
@@ -80,11 +79,11 @@ namespace Game.Tests
 		public void AnElementSurroundedByEveryGroupTakesAnyGroup()
 		{
 			var board = Open(TestGame.NewFolder());
-			var prefabs = Field<SimpleElement[]>(Gameplay(), "_simpleElementPrefabs");
+			var prefabs = MainScene.Get<SimpleElement[]>(Gameplay(), "_simpleElementPrefabs");
 			for (int i = 0; i < board.Count; i++)
 				if (i != 12)
 					board.AddPrefab(new Index2(i / board.Cols, i % board.Cols), prefabs[(i / board.Cols + i) % 3]);
-			Field<object>(Gameplay(), "_initialElementsCount", 1);
+			MainScene.Set(Gameplay(), "_initialElementsCount", 1);
 			Gameplay().Play();
 			Assert.NotNull(board[2, 2]);
 			Assert.Equal(Index2.Invalid, board.RandomEmptyCellIndex2());
@@ -94,7 +93,7 @@ namespace Game.Tests
 		public void EmptyCellsAreTheCellsWithoutElement()
 		{
 			var board = Open(TestGame.NewFolder());
-			var prefab = Field<SimpleElement[]>(Gameplay(), "_simpleElementPrefabs")[0];
+			var prefab = MainScene.Get<SimpleElement[]>(Gameplay(), "_simpleElementPrefabs")[0];
 			for (int i = 0; i < board.Count; i++)
 				if (i != 7 && i != 19)
 					board.AddPrefab(new Index2(i / board.Cols, i % board.Cols), prefab);
@@ -109,13 +108,13 @@ namespace Game.Tests
 		public void AComplexElementFitsWhereAllItsCellsAreOnTheBoardAndEmpty()
 		{
 			var board = Open(TestGame.NewFolder());
-			var complex = UnityEngine.Object.Instantiate(Field<ComplexElement[]>(UnityEngine.Object.FindObjectOfType<DeskMatrixPlayground>(), "_complexPrefabs")[0]);
+			var complex = UnityEngine.Object.Instantiate(MainScene.Get<ComplexElement[]>(UnityEngine.Object.FindObjectOfType<DeskMatrixPlayground>(), "_complexPrefabs")[0]);
 			// Its members stand at (0, 0), (0, 1) and (1, 1) from its base cell.
 			var bases = Enumerable.Range(0, 400).Select(_ => board.RandomEmptyCellIndex2(complex)).Distinct().ToList();
 			Assert.Equal(16, bases.Count);
 			Assert.All(bases, b => Assert.True(b.X < 4 && b.Y < 4));
 
-			var prefab = Field<SimpleElement[]>(Gameplay(), "_simpleElementPrefabs")[0];
+			var prefab = MainScene.Get<SimpleElement[]>(Gameplay(), "_simpleElementPrefabs")[0];
 			for (int i = 0; i < board.Count; i++)
 				if (i != 18 && i != 19 && i != 24 && i != 0)
 					board.AddPrefab(new Index2(i / board.Cols, i % board.Cols), prefab);
@@ -128,7 +127,7 @@ namespace Game.Tests
 		public void RemovingAComplexMemberDetachesItOrTakesTheWholeGroup()
 		{
 			var board = Open(TestGame.NewFolder());
-			var prefab = Field<ComplexElement[]>(UnityEngine.Object.FindObjectOfType<DeskMatrixPlayground>(), "_complexPrefabs")[0];
+			var prefab = MainScene.Get<ComplexElement[]>(UnityEngine.Object.FindObjectOfType<DeskMatrixPlayground>(), "_complexPrefabs")[0];
 			board.AddPrefab(new Index2(1, 2), prefab);
 			board.AddPrefab(new Index2(3, 0), prefab);
 			Assert.Equal(".....|..AB.|...C.|AB...|.C...", Rows(board));
@@ -192,14 +191,6 @@ namespace Game.Tests
 			for (int i = 0; i < board.Count; i++)
 				if (board[i] != null)
 					board.Remove(new Index2(i / board.Cols, i % board.Cols));
-		}
-
-		private static T Field<T>(object target, string name, object value = null)
-		{
-			var field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-			if (value != null)
-				field.SetValue(target, value);
-			return (T)field.GetValue(target);
 		}
 	}
 }

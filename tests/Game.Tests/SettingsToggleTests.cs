@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Fentalia;
 using I2.Loc;
 using UnityEngine;
@@ -81,8 +80,7 @@ namespace Game.Tests
 			var fired = new List<string>();
 			foreach (var name in new[] { "_on", "_off", "_clickOn", "_clickOff" })
 			{
-				var field = typeof(ToggleEvents).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-				((UnityEvent)field.GetValue(events)).AddListener(() => fired.Add(name));
+				MainScene.Get<UnityEvent>(events, name).AddListener(() => fired.Add(name));
 			}
 
 			Host.Click("SkipAllDialogues");

@@ -73,8 +73,7 @@ namespace Game.Tests
 			{
 				if (subjectTerm != null)
 				{
-					typeof(UrlTools).GetField("_languagesSubjectTerm", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-						.SetValue(scene.UIManager.UrlTools, subjectTerm);
+					MainScene.Set(scene.UIManager.UrlTools, "_languagesSubjectTerm", subjectTerm);
 				}
 				Host.Click("OpenSettings");
 				if (languageToggle != null)

@@ -38,7 +38,7 @@ namespace Game.Tests
 			var folder = TestGame.NewFolder();
 			var scene = TestGame.Start(folder);
 			var level = scene.LevelController.GetComponentsInChildren<Level>(true).First(l => l.Number == 2);
-			var keys = (LevelStone[])typeof(Level).GetField("_levelStones", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(level);
+			var keys = MainScene.Get<LevelStone[]>(level, "_levelStones");
 			scene.LevelController.SetGameProgressForTestImmediate(keys[0].Progress(1));
 			scene = TestGame.Start(folder);
 			Host.Click("Door2");
