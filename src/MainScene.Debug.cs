@@ -14,17 +14,17 @@ public static partial class MainScene
 	private static void BuildDebug(GameScene scene, Transform root, Transform prefabs)
 	{
 		var debug = Node(root, "Debug");
-		var panel = DebugNode(root.Find("UI"), "TestButtons");
+		var panel = UiNode(root.Find("UI"), "TestButtons");
 		panel.gameObject.SetActive(false);
 		Set(debug.gameObject.AddComponent<DalsazaActivator>(), "_dalsaza", panel.gameObject);
 
 		var tests = panel.gameObject.AddComponent<TestButtonsController>();
 		tests.TestButtonPrefab = DebugButton(prefabs, "TestButton", "Test", null);
-		tests.Buttons = DebugNode(panel, "Buttons").gameObject.AddComponent<GridLayoutGroup>();
-		tests.SwipeThresholdLabel = DebugNode(panel, "SwipeThresholdLabel").gameObject.AddComponent<Text>();
-		tests.SwipeSpeedLabel = DebugNode(panel, "SwipeSpeedLabel").gameObject.AddComponent<Text>();
-		tests.SwipeThresholdKnob = DebugNode(panel, "SwipeThresholdKnob").gameObject.AddComponent<Klak.UI.Knob>();
-		tests.SwipeSpeedKnob = DebugNode(panel, "SwipeSpeedKnob").gameObject.AddComponent<Klak.UI.Knob>();
+		tests.Buttons = UiAdd<GridLayoutGroup>(panel, "Buttons");
+		tests.SwipeThresholdLabel = UiAdd<Text>(panel, "SwipeThresholdLabel");
+		tests.SwipeSpeedLabel = UiAdd<Text>(panel, "SwipeSpeedLabel");
+		tests.SwipeThresholdKnob = UiAdd<Klak.UI.Knob>(panel, "SwipeThresholdKnob");
+		tests.SwipeSpeedKnob = UiAdd<Klak.UI.Knob>(panel, "SwipeSpeedKnob");
 		tests.SwipeSpeedKnob.maxValue = 50;
 		var grid = tests.Buttons.transform;
 		DebugButton(grid, "SwipeQuadOn", "Quad on", tests.SwipeQuadOn);
@@ -90,19 +90,10 @@ public static partial class MainScene
 		Set(debug.gameObject.AddComponent<TestPhraseController>(), "_fracturedText", text);
 	}
 
-	private static Transform DebugNode(Transform parent, string name)
-	{
-		var go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent, false);
-		return go.transform;
-	}
-
 	private static Button DebugButton(Transform parent, string name, string caption, UnityAction action)
 	{
-		var button = DebugNode(parent, name).gameObject.AddComponent<Button>();
-		DebugNode(button.transform, "Text").gameObject.AddComponent<Text>().text = caption;
-		if (action != null)
-			button.onClick.AddListener(action);
+		var button = action != null ? UiButton(parent, name, action) : UiAdd<Button>(parent, name);
+		UiText(button.transform, "Text", caption);
 		return button;
 	}
 }

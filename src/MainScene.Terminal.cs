@@ -19,12 +19,12 @@ public static partial class MainScene
 			SceneManager.LoadScene(Name, LoadSceneMode.Additive);
 
 		var root = new GameObject(TerminalName, typeof(RectTransform)).transform;
-		var events = DebugNode(root, "EventSystem").gameObject.AddComponent<EventSystem>();
+		var events = UiAdd<EventSystem>(root, "EventSystem");
 		events.gameObject.SetActive(false);
 		var terminal = root.gameObject.AddComponent<TerminalBehaviour>();
 		terminal.MyEventSystem = events;
-		terminal.InputField = DebugNode(root, "InputField").gameObject.AddComponent<InputFieldWithSubmit>();
-		terminal.OutputText = DebugNode(root, "Output").gameObject.AddComponent<Text>();
+		terminal.InputField = UiAdd<InputFieldWithSubmit>(root, "InputField");
+		terminal.OutputText = UiAdd<Text>(root, "Output");
 		terminal.OkButton = DebugButton(root, "OK", "OK", null);
 		events.firstSelectedGameObject = terminal.InputField.gameObject;
 	}
