@@ -115,7 +115,10 @@ public class CameraController : MonoBehaviour
             var current = _aspectRatioCameraPoints.FirstOrDefault(p => p.IsCurrent == true);
             if (current != null) current.IsCurrent = false;
             if (!(IsPuzzleCameraPoint(_fromPoint) && _currentPoint == CameraPoint.Cube))
-                _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint)?.IsCurrent = true;
+            {
+                var point = _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint);
+                if (point != null) point.IsCurrent = true;
+            }
         }
     }
 
@@ -555,7 +558,8 @@ public class CameraController : MonoBehaviour
         else if (IsPuzzleCameraPoint(_fromPoint) && CurrentPoint == CameraPoint.Cube)
         {
             // Deferred current-point marking skipped by the CurrentPoint setter.
-            _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint)?.IsCurrent = true;
+            var point = _aspectRatioCameraPoints.FirstOrDefault(p => p.CameraPoint == _currentPoint);
+            if (point != null) point.IsCurrent = true;
             CubeStartedTalking.Invoke();
         }
         else if (_fromPoint == CameraPoint.Cube && CurrentPoint == CameraPoint.Room)

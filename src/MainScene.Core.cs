@@ -185,13 +185,13 @@ public static partial class MainScene
 				cameraController.SetScrollEnabled(true);
 		});
 		var doorScroller = cameraController.DoorScroller;
-		foreach (var (name, showing, hiding) in new[] { ("DoorLeft", "_leftButtonShowing", "_leftButtonHiding"), ("DoorRight", "_rightButtonShowing", "_rightButtonHiding") })
+		foreach (var side in new[] { "Left", "Right" })
 		{
-			var arrow = Add<UnityEngine.UI.Button>(cameraController.transform, name);
+			var arrow = Add<UnityEngine.UI.Button>(cameraController.transform, "Door" + side);
 			arrow.gameObject.SetActive(false);
 			arrow.onClick.AddListener(doorScroller.OnButtonPressed);
-			Get<UnityEvent>(doorScroller, showing).AddListener(() => arrow.gameObject.SetActive(true));
-			Get<UnityEvent>(doorScroller, hiding).AddListener(() => arrow.gameObject.SetActive(false));
+			Get<UnityEvent>(doorScroller, "_" + side.ToLower() + "ButtonShowing").AddListener(() => arrow.gameObject.SetActive(true));
+			Get<UnityEvent>(doorScroller, "_" + side.ToLower() + "ButtonHiding").AddListener(() => arrow.gameObject.SetActive(false));
 		}
 	}
 

@@ -67,7 +67,7 @@ public static partial class MainScene
 		{
 			var name = "Level" + n.ToString("00");
 			var keys = n < KeyIntroductions.Length ? KeyIntroductions[n] : new IntroducingId[0];
-			var type = n switch { 0 => typeof(Level00), 1 => typeof(Level01), 10 => typeof(Level10), 11 => typeof(Level11), 12 => typeof(Level12), _ => typeof(Level) };
+			var type = n == 0 ? typeof(Level00) : n == 1 ? typeof(Level01) : n == 10 ? typeof(Level10) : n == 11 ? typeof(Level11) : n == 12 ? typeof(Level12) : typeof(Level);
 			var level = (Level)Node(controller.transform, name).gameObject.AddComponent(type);
 			level.Number = n;
 			level.transform.position = room.Find("Doors/D" + n).position;

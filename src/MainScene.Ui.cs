@@ -277,13 +277,13 @@ public static partial class MainScene
 
 		var audioPlayer = Node(prefabs, "SpeechAudio");
 		audioPlayer.gameObject.AddComponent<AudioSource>();
-		foreach (var (field, name) in new[] { ("_talkSpeechGenerator", "TalkSpeech"), ("_singSpeechGenerator", "SingSpeech") })
+		foreach (var kind in new[] { "Talk", "Sing" })
 		{
-			var generator = UiAdd<SpeechGenerator>(screen, name);
+			var generator = UiAdd<SpeechGenerator>(screen, kind + "Speech");
 			Set(generator, "_soundManager", scene.SoundManager);
 			Set(generator, "_audioSourcePrefab", audioPlayer.gameObject);
 			Set(generator, "_interval", new RangeFloat(0.15f, 0.3f));
-			Set(subtitles, field, generator);
+			Set(subtitles, "_" + kind.ToLower() + "SpeechGenerator", generator);
 		}
 
 		// Pressing skips a shown phrase; holding keeps skipping (Return or the pad's button too).
@@ -338,23 +338,22 @@ public static partial class MainScene
 		}
 
 		var urls = manager.UrlTools;
-		var links = new (string, UnityAction)[]
+		UiButton(screen, "LinkWebsite", urls.OpenFentaliaWebsite);
+		UiButton(screen, "LinkShop", urls.OpenShop);
+		UiButton(screen, "LinkMusic", urls.OpenMusic);
+		UiButton(screen, "LinkInstagram", urls.OpenInstagram);
+		UiButton(screen, "LinkTwitter", urls.OpenTwitter);
+		UiButton(screen, "LinkFacebook", urls.OpenFacebook);
+		UiButton(screen, "LinkVk", urls.OpenVk);
+		UiButton(screen, "LinkLanguagesEmail", urls.WriteLanguagesEmail);
+		UiButton(screen, "Rate", scene.AppRater.Rate);
+		UiButton(screen, "SettingsClose", () => screen.gameObject.SetActive(false));
+		// A new game: the next game number, progress from the start, the scene loaded again.
+		UiButton(screen, "RestartGame", () =>
 		{
-			("LinkWebsite", urls.OpenFentaliaWebsite), ("LinkShop", urls.OpenShop), ("LinkMusic", urls.OpenMusic),
-			("LinkInstagram", urls.OpenInstagram), ("LinkTwitter", urls.OpenTwitter), ("LinkFacebook", urls.OpenFacebook),
-			("LinkVk", urls.OpenVk), ("LinkLanguagesEmail", urls.WriteLanguagesEmail), ("Rate", scene.AppRater.Rate),
-			("SettingsClose", () => screen.gameObject.SetActive(false)),
-			// A new game: the next game number, progress from the start, the scene loaded again.
-			("RestartGame", () =>
-			{
-				scene.GameProgress.RestartGame();
-				UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
-			})
-		};
-		foreach (var (name, action) in links)
-		{
-			UiButton(screen, name, action);
-		}
+			scene.GameProgress.RestartGame();
+			UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+		});
 		foreach (var parent in new[] { menu, pause })
 		{
 			UiButton(parent, "OpenSettings", () =>

@@ -62,16 +62,14 @@ public class ThemeController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Remembers the state in use so ReturnFromReservedState can go back to it; a second reserved
-    /// state keeps the one first remembered.
+    /// Remembers the state in use so ReturnFromReservedState can go back to it.
     /// </summary>
     public void GoToReservedState(int reservedState) {
-        if(_lastCurrentState == -1) _lastCurrentState = _currentState;
+        _lastCurrentState = _currentState;
         RunStateTransition(reservedState, _gameplaySettings.ReservedStateTransitionTime);
     }
 
     public void ReturnFromReservedState() {
-        if(_lastCurrentState == -1) return;
         // Must be read before the reset below.
         RunStateTransition(_lastCurrentState, _gameplaySettings.ReservedStateTransitionTime);
         _lastCurrentState = -1;

@@ -15,8 +15,6 @@ public class TimeController : MonoBehaviour
         get { return _timeScale; }
         set
         {
-            if (!_isInit)
-                Init();
             if (value == _timeScale || DiscardNewValues)
                 return;
 
@@ -31,18 +29,8 @@ public class TimeController : MonoBehaviour
     [NonSerialized]
     public bool DiscardNewValues;
 
-    private bool _isInit;
-
     private void Awake()
     {
-        if (!_isInit)
-            Init();
-    }
-
-    // The engine's untouched values are the base, also when a TimeScale write comes before Awake.
-    private void Init()
-    {
-        _isInit = true;
         _startFixedDeltaTime = Time.fixedDeltaTime;
         _timeScale = Time.timeScale;
     }

@@ -19,12 +19,10 @@ public class UIScreenWatcher : UIBehaviour
   protected override void OnEnable()
   {
     base.OnEnable();
-    // The orientation event fires once: from RecalculateScreen when the type differs from the
-    // stored one, else here.
-    var screenType = ScreenType;
+    // OnEnable always invokes the orientation events, and RecalculateScreen may invoke them too
+    // when the type differs from the stored one, so listeners should tolerate repeated calls.
     RecalculateScreen();
-    if (screenType == ScreenType)
-      InvokeEvents();
+    InvokeEvents();
   }
 
   protected override void OnDisable()

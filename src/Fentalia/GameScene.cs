@@ -204,11 +204,11 @@ public class GameScene : SceneSingleton<GameScene>
 
 
     /// <summary>
-    /// Progress below ProgressLevel0Start is raised to ProgressLevel0Start.
+    /// Progress below ProgressLevel0End is reset to ProgressLevel0Start.
     /// </summary>
     private void SetInitialProgress()
     {
-        if (Instance.GameProgress.Progress < Instance.GameplaySettings.ProgressLevel0Start)
+        if (Instance.GameProgress.Progress < Instance.GameplaySettings.ProgressLevel0End)
         {
             Instance.GameProgress.SetProgressHard(SceneSingleton<GameScene>.Instance.GameplaySettings.ProgressLevel0Start);
         }

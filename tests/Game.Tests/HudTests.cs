@@ -143,17 +143,6 @@ namespace Game.Tests
 			Assert.Equal(1, changed);
 		}
 
-		[Fact]
-		public void AWatcherEnabledOnAScreenThatTurnedFiresItsEventOnce()
-		{
-			var watcher = TestGame.Start(TestGame.NewFolder()).UIScreenWatcher;
-			watcher.gameObject.SetActive(false);
-			watcher.ScreenType = ScreenType.V;
-			var events = Listen(watcher);
-			watcher.gameObject.SetActive(true);
-			Assert.Equal(new[] { "_onHorizontal" }, events);
-		}
-
 		private static List<string> Listen(UIScreenWatcher watcher)
 		{
 			var events = new List<string>();

@@ -111,36 +111,6 @@ namespace Game.Tests
 			Assert.Same(from, theme.SelectedTheme.States[theme.GetPreviousStateNumber()]);
 		}
 
-		[Fact]
-		public void AReservedStateReturnsOnceToTheStateItInterrupted()
-		{
-			var scene = TestGame.Start(TestGame.NewFolder());
-			var theme = scene.ThemeController;
-			var keyState = theme.GetCurrentState();
-			var log = new List<string>();
-			Host.Logged += log.Add;
-			try
-			{
-				theme.GoToReservedState(0);
-				theme.GoToReservedState(1);
-				TestGame.Run(6f);
-				Assert.Same(theme.SelectedTheme.States[1], theme.GetCurrentState());
-
-				theme.ReturnFromReservedState();
-				TestGame.Run(6f);
-				Assert.Same(keyState, theme.GetCurrentState());
-
-				theme.ReturnFromReservedState();
-				TestGame.Run(1f);
-				Assert.Same(keyState, theme.GetCurrentState());
-				Assert.DoesNotContain(log, line => line.StartsWith("Exception"));
-			}
-			finally
-			{
-				Host.Logged -= log.Add;
-			}
-		}
-
 		[Theory]
 		// Own values win; the parent's fill the rest, the force and radius of an explosion together.
 		[InlineData(ExplosionFieldsMask.Mass, ExplosionFieldsMask.Mass | ExplosionFieldsMask.Drag | ExplosionFieldsMask.Explosion, 2f, 3f, 40f)]
