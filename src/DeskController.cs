@@ -397,9 +397,9 @@ public class DeskController : MonoBehaviour
 
     private void DoMove()
     {
+        StopCurveAnimationsOfTilesGoingToPliers();
         MoveTilesAnimated(AfterMove, _moveEase, _moveSpeed);
         RotateDeskBack();
-        StopCurveAnimationsOfTilesGoingToPliers();
     }
 
     private bool NeedFinishMove()
@@ -777,6 +777,7 @@ public class DeskController : MonoBehaviour
         }
 
         MovingContextsCount = 0;
+        _isNoMove = false;
 	    MoveDirection = moveDirection;
 
         var oppositeMoveDirection = OppositeMoveDirection;

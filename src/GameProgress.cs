@@ -188,7 +188,7 @@ public class GameProgress : InspectorPropertiesScriptable
 
             if (_progress < _storageProvider.GameProgress)
             {
-                _progress = _storageProvider.GameProgress;
+                Progress = _storageProvider.GameProgress;
             }
 
             // A newer game in storage wins outright, even when its progress is lower than the
@@ -196,7 +196,7 @@ public class GameProgress : InspectorPropertiesScriptable
             if(GameNumber < _storageProvider.GameNumber)
             {
                 GameNumber = _storageProvider.GameNumber;
-                _progress = _storageProvider.GameProgress;
+                Progress = _storageProvider.GameProgress;
             }
         }
 

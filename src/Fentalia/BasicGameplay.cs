@@ -118,6 +118,7 @@ namespace Fentalia
             {
                 // random empty cell
                 var ei2 = _deskMatrix.RandomEmptyCellIndex2();
+                if (!_deskMatrix.IsValid(ei2)) { break; }
 
                 // match groups of direct neighbors
                 var mgs = MatchGroupsOfNeighbors(ei2);

@@ -131,6 +131,16 @@ namespace Fentalia
                 {
                     Settings[i].ConstantTorque = parentSettings.ConstantTorque;
                 }
+                if ((parentFieldsMaskConsideringMySelf & ExplosionFieldsMask.IsKinematic) ==
+                    ExplosionFieldsMask.IsKinematic)
+                {
+                    Settings[i].IsKinematic = parentSettings.IsKinematic;
+                }
+                if ((parentFieldsMaskConsideringMySelf & ExplosionFieldsMask.UseGravity) ==
+                    ExplosionFieldsMask.UseGravity)
+                {
+                    Settings[i].UseGravity = parentSettings.UseGravity;
+                }
                 Settings[i].FieldsMaskConsideringParent = parentFieldsMaskConsideringMySelf | Settings[i].FieldsMask;
             }
         }

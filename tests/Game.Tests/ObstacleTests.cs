@@ -117,6 +117,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMoveWhereNothingSlidesAgainstAFullIncomingEdgeBreaksTheNewTile()
+		{
+			var desk = DeskTests.Deal(DeskTests.StartFirstBoard(), 1, "a...X", "....X", "....X", "....X", "....X");
+			var logged = new List<string>();
+			Host.Logged += logged.Add;
+			DeskTests.Press(KeyCode.LeftArrow);
+			Host.Logged -= logged.Add;
+			Assert.Equal("a...X/....X/....X/....X/....X", DeskTests.Show(desk));
+			Assert.DoesNotContain(logged, line => line.Contains("Exception"));
+		}
+
+		[Fact]
 		public void ThePhantomStoneStaysThenJumpsToAnEmptyCellWhenItsCountdownEnds()
 		{
 			var desk = DeskTests.Deal(DeskTests.StartFirstBoard(), 1, ".....", ".....", "..F..", ".....", "A....");

@@ -66,6 +66,8 @@ namespace Game.Tests
 			Assert.Equal(expectedProgress, scene.GameProgress.Progress);
 			Assert.Equal(expectedGame, scene.GameProgress.GameNumber);
 			Assert.Equal(expectedCloud, Cloud(folder)[0]);
+			// The merged progress is saved.
+			Assert.Equal(expectedProgress, PlayerPrefs.GetInt("GameProgress.Progress"));
 		}
 	}
 }

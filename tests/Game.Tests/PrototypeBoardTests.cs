@@ -87,6 +87,16 @@ namespace Game.Tests
 			Gameplay().Play();
 			Assert.NotNull(board[2, 2]);
 			Assert.Equal(Index2.Invalid, board.RandomEmptyCellIndex2());
+
+			// Play on the full board places nothing.
+			var logged = new List<string>();
+			Host.Logged += logged.Add;
+			Gameplay().Stop();
+			Gameplay().Play();
+			TestGame.Run(0.1f);
+			Host.Logged -= logged.Add;
+			Assert.DoesNotContain(logged, line => line.Contains("Exception"));
+			Assert.Equal(board.Count, Letters(board).Length);
 		}
 
 		[Fact]

@@ -80,6 +80,10 @@ namespace Game.Tests
 			var puzzle = desk.GetComponent<Puzzle>();
 			var hum = GameScene.Instance.LevelController.GetComponent<AudioSource>();
 			Assert.Equal("....|..#.|....|01..", Board(desk));
+			// A swipe against the edge moves nothing and does not hold back the next move.
+			var key = Camera.main.WorldToScreenPoint(desk.Cells[3 * desk.Cols].transform.position);
+			Host.Drag(key, key - new Vector3(0f, Screen.height / 4f, 0f), 0.3f);
+			TestGame.Run(1f);
 
 			Press(KeyCode.RightArrow);
 			Press(KeyCode.UpArrow);

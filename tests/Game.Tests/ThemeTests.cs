@@ -112,8 +112,8 @@ namespace Game.Tests
 		}
 
 		[Theory]
-		// Own values win; the parent's fill the rest, the force and radius of an explosion together.
-		[InlineData(ExplosionFieldsMask.Mass, ExplosionFieldsMask.Mass | ExplosionFieldsMask.Drag | ExplosionFieldsMask.Explosion, 2f, 3f, 40f)]
+		// Own values win; the parent's fill the rest (gravity too), the force and radius of an explosion together.
+		[InlineData(ExplosionFieldsMask.Mass, ExplosionFieldsMask.Mass | ExplosionFieldsMask.Drag | ExplosionFieldsMask.Explosion | ExplosionFieldsMask.UseGravity, 2f, 3f, 40f)]
 		[InlineData(ExplosionFieldsMask.Mass | ExplosionFieldsMask.Explosion, ExplosionFieldsMask.Explosion, 2f, 0f, 10f)]
 		[InlineData(ExplosionFieldsMask.Mass, (ExplosionFieldsMask)0, 2f, 0f, 10f)]
 		public void ThemeExplosionsTakeTheUnsetFieldsOfTheBaseSettings(ExplosionFieldsMask own, ExplosionFieldsMask parent, float mass, float drag, float force)
@@ -123,7 +123,7 @@ namespace Game.Tests
 			theme.ExplosionSettings.Settings[0] = new ExplosionIterationSettings
 			{
 				FieldsMask = parent, FieldsMaskConsideringParent = parent,
-				Mass = new RangeFloat(5f, 5f), Drag = new RangeFloat(3f, 3f), ExplosionForce = new RangeFloat(40f, 40f)
+				Mass = new RangeFloat(5f, 5f), Drag = new RangeFloat(3f, 3f), ExplosionForce = new RangeFloat(40f, 40f), UseGravity = true
 			};
 			theme.Combo.Settings[0] = new ExplosionIterationSettings
 			{
@@ -136,6 +136,7 @@ namespace Game.Tests
 			Assert.Equal(mass, combo.Mass.Random);
 			Assert.Equal(drag, combo.Drag.Random);
 			Assert.Equal(force, combo.ExplosionForce.Random);
+			Assert.Equal((parent & ExplosionFieldsMask.UseGravity) != 0, combo.UseGravity);
 		}
 
 		[Fact]
