@@ -127,9 +127,6 @@ public static partial class MainScene
 				CorePoint(cameraController.CameraPoints.transform, point);
 			}
 		}
-		var blocker = Node(cameraController.transform, "BlockAllButtons").gameObject;
-		blocker.SetActive(false);
-		Set(cameraController, "_blockAllButtons", blocker);
 		Set(cameraController, "_moveToAboutTransform", about);
 
 		cameraController.CameraScroll = cameraController.gameObject.AddComponent<CameraScroll>();

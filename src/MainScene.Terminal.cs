@@ -19,6 +19,8 @@ public static partial class MainScene
 			SceneManager.LoadScene(Name, LoadSceneMode.Additive);
 
 		var root = new GameObject(TerminalName, typeof(RectTransform)).transform;
+		// Drawn over the game's screens.
+		root.gameObject.AddComponent<Canvas>().sortingOrder = 1;
 		var events = UiAdd<EventSystem>(root, "EventSystem");
 		events.gameObject.SetActive(false);
 		var terminal = root.gameObject.AddComponent<TerminalBehaviour>();

@@ -36,7 +36,8 @@ public static partial class MainScene
 		var levels = scene.LevelController;
 
 		// Room: settings and screenshot. Hud: score, key slots and pause (its "Pause" button comes
-		// before the "Pause" screen, so clicking "Pause" finds the button).
+		// before the "Pause" screen, so clicking "Pause" finds the button). The screens over the desk
+		// or the room have a full-screen background that takes the clicks on what they cover.
 		var intro = UiScreen(ui, "Intro");
 		Get<UnityEvent>(scene, "_videoWillStart").AddListener(() => intro.gameObject.SetActive(true));
 		Get<UnityEvent>(scene, "_videoPlayed").AddListener(() => intro.gameObject.SetActive(false));
@@ -50,7 +51,7 @@ public static partial class MainScene
 			UiKeySlot(manager.KeysParent, "KeySlot" + k);
 		}
 		BuildUiScreenShape(scene, root, hud, manager.KeysParent);
-		var pause = UiScreen(ui, "Pause");
+		var pause = UiCover(UiScreen(ui, "Pause"));
 		Button back = null;
 		UiButton(hud, "Pause", () =>
 		{
@@ -60,6 +61,8 @@ public static partial class MainScene
 			manager.TransitToPauseSnapshot();
 			manager.SetButtonClicksEnabled(false);
 			desk.Pause();
+			if (CameraController.IsPuzzleCameraPoint(camera.CurrentPoint))
+				levels.CurrentLevel.Puzzle.Pause();
 		});
 		UnityAction closePause = () =>
 		{
@@ -67,14 +70,20 @@ public static partial class MainScene
 			manager.TransitToDefaultSnapshot();
 			manager.SetButtonClicksEnabled(true);
 		};
-		UiButton(pause, "PauseClose", () => { closePause(); desk.Resume(); });
+		UiButton(pause, "PauseClose", () =>
+		{
+			closePause();
+			desk.Resume();
+			if (CameraController.IsPuzzleCameraPoint(camera.CurrentPoint))
+				levels.CurrentLevel.Puzzle.Resume();
+		});
 		back = UiButton(pause, "Back", () => { closePause(); manager.BackButtonPressed(); });
 		UiButton(pause, "ResetDesk", () => { closePause(); manager.ResetDesk(); });
 		UiButton(pause, "Quit", manager.Quit);
 
 		// One-time intros, then the desk comes in: ExplanationUIToggle dispatches on
 		// UIManager.ExplanationUI once the camera is in the level's world and after each intro.
-		var explanationScreen = UiScreen(ui, "Explanation");
+		var explanationScreen = UiCover(UiScreen(ui, "Explanation"));
 		var explanationText = UiText(explanationScreen, "ExplanationText", "");
 		Get<UnityEvent>(explanation, "_intro").AddListener(() =>
 		{
@@ -158,7 +167,7 @@ public static partial class MainScene
 
 		// A full board: the final score, the board blown away (with the current key's pieces for the
 		// pieces variants); "Restart" deals the board again once it is empty.
-		var gameOver = UiScreen(ui, "GameOver");
+		var gameOver = UiCover(UiScreen(ui, "GameOver"));
 		manager.FinalScore = UiText(gameOver, "FinalScore", "");
 		var gameOverText = UiText(gameOver, "GameOverText", "");
 		Action<string, bool> showGameOver = (text, losesPieces) =>
@@ -218,7 +227,7 @@ public static partial class MainScene
 		scene.DeskEvents.KeyCollected.AddListener(sloMo);
 		scene.DeskEvents.LevelOpened.AddListener(sloMo);
 
-		var screenshot = UiScreen(ui, "Screenshot");
+		var screenshot = UiCover(UiScreen(ui, "Screenshot"));
 		var sharing = screenshot.gameObject.AddComponent<ScreenshotSharing>();
 		var sharingUi = screenshot.gameObject.AddComponent<ScreenshotSharingUI>();
 		Set(sharing, "_aspectButton", UiAdd<Toggle>(screenshot, "Square"));
@@ -237,7 +246,7 @@ public static partial class MainScene
 		UiButton(menu, "OpenScreenshot", () => { screenshot.gameObject.SetActive(true); camera.CameraScroll.SetIsScreenshotMode(true); });
 		UiButton(menu, "GoToAbout", camera.MoveToAbout);
 
-		var shop = UiScreen(ui, "Shop");
+		var shop = UiCover(UiScreen(ui, "Shop"));
 		manager.ShowShop.AddListener(() => shop.gameObject.SetActive(true));
 		UiButton(shop, "ShopOpen", () => { shop.gameObject.SetActive(false); manager.UrlTools.OpenShop(); });
 		UiButton(shop, "ShopClose", () => shop.gameObject.SetActive(false));
@@ -302,7 +311,7 @@ public static partial class MainScene
 	/// </summary>
 	private static void BuildUiSettings(GameScene scene, Transform ui, UIManager manager, Transform menu, Transform pause)
 	{
-		var screen = UiScreen(ui, "Settings");
+		var screen = UiCover(UiScreen(ui, "Settings"));
 		var sound = ui.gameObject.AddComponent<SoundToggle>();
 		UiSwitch(sound, UiToggle(screen, "SoundToggle"), sound.On, sound.Off, false);
 		var music = ui.gameObject.AddComponent<MusicToggle>();
@@ -419,6 +428,17 @@ public static partial class MainScene
 		var screen = UiNode(ui, name);
 		screen.gameObject.SetActive(false);
 		return screen;
+	}
+
+	/// <summary>A full-screen raycast-target background: it takes the clicks on whatever it is drawn over.</summary>
+	private static Transform UiCover(Transform node)
+	{
+		node.gameObject.AddComponent<Image>();
+		var rect = (RectTransform)node;
+		rect.anchorMin = Vector2.zero;
+		rect.anchorMax = Vector2.one;
+		rect.sizeDelta = Vector2.zero;
+		return node;
 	}
 
 	private static Text UiText(Transform parent, string name, string text)

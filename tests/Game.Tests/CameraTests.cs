@@ -56,6 +56,8 @@ namespace Game.Tests
 			Assert.Equal(CameraPoint.World1, camera.CurrentPoint);
 			Assert.Equal(new Vector3(4f, 1.5f, -4f), Rig);
 
+			while (Host.Click("Continue"))
+				TestGame.Run(3f);
 			Host.Click("Pause");
 			Host.Click("Back");
 			TestGame.Run(4);

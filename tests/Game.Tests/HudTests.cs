@@ -18,6 +18,8 @@ namespace Game.Tests
 			var desk = scene.DeskController;
 			var log = new List<string>();
 			Host.Logged += log.Add;
+			// The explanation's screen covers the Hud.
+			Assert.False(Host.Click("Pause"));
 			Host.Click("Continue");
 			TestGame.Run(3f);
 			Assert.False(desk.IsPaused);

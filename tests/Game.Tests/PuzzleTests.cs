@@ -48,6 +48,10 @@ namespace Game.Tests
 				Press(KeyCode.UpArrow);
 				Press(KeyCode.UpArrow);
 				Assert.Equal("....|#1..|0...|....", Board(desk));
+				Host.Click("Pause");
+				Press(KeyCode.UpArrow);
+				Assert.Equal("....|#1..|0...|....", Board(desk));
+				Host.Click("PauseClose");
 
 				Assert.True(Host.Click("BoardButton(Clone)"));
 				Assert.Equal("....|.1..|0...|....", Board(desk));

@@ -21,6 +21,7 @@ namespace Game.Tests
 		{
 			var folder = TestGame.NewFolder();
 			var scene = TestGame.Start(folder);
+			Host.Click("Continue");
 			Host.Click("Pause");
 			Host.Click("OpenSettings");
 			foreach (var name in Toggles)
@@ -37,6 +38,7 @@ namespace Game.Tests
 
 			scene = TestGame.Start(folder);
 			AssertApplied(scene);
+			Host.Click("Continue");
 			Host.Click("Pause");
 			Host.Click("OpenSettings");
 			Assert.Equal(new[] { false, false, true, true, true, false, true }, Toggles.Select(IsOn));
@@ -74,6 +76,7 @@ namespace Game.Tests
 		public void ToggleEventsTurnAClickIntoOneChangeAndOneClickEventAndCodeIntoAChangeOnly()
 		{
 			TestGame.Start(TestGame.NewFolder());
+			Host.Click("Continue");
 			Host.Click("Pause");
 			Host.Click("OpenSettings");
 			var events = GameObject.Find("SkipAllDialogues").GetComponent<ToggleEvents>();

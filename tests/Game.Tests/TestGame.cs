@@ -34,6 +34,8 @@ namespace Game.Tests
 			MainScene.Register();
 			Host.LoadScene(MainScene.Name);
 			Host.Run(seconds, FrameTime);
+			// The shop prompt that a later start in the room shows is closed, as a player would.
+			Host.Click("ShopClose");
 			return GameScene.Instance;
 		}
 

@@ -1,5 +1,6 @@
 // Host-only control of the engine stand-in (not a Unity API): scenes, frames, input, clicks, typing, screen size, reset, log.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -98,7 +99,7 @@ namespace UnityEngine
 		public static bool Click(string objectName)
 		{
 			GameObject go = GameObject.Find(objectName);
-			if (go == null)
+			if (go == null || IsCovered(go.m_Transform))
 			{
 				return false;
 			}
@@ -118,6 +119,79 @@ namespace UnityEngine
 				clicked = true;
 			}
 			return clicked;
+		}
+
+		// As Unity's raycast gives a click to the top-most target under the pointer: an active raycast-target
+		// graphic stretched over its parent (anchors 0 to 1, no size change) covers what is drawn before it. A
+		// canvas of a higher sorting order is drawn later; within one the hierarchy is drawn in order, a parent
+		// before its children; a click on a cover's ancestor or child reaches it as Unity passes it up the hierarchy.
+		static bool IsCovered(Transform target)
+		{
+			foreach (Component c in EngineLoop.Components)
+			{
+				UI.Graphic cover = c as UI.Graphic;
+				RectTransform rt = c.transform as RectTransform;
+				if (cover == null || c.m_Destroyed || !cover.raycastTarget || !cover.IsActive() || rt == null
+					|| rt.anchorMin != Vector2.zero || rt.anchorMax != Vector2.one || rt.sizeDelta != Vector2.zero)
+				{
+					continue;
+				}
+				int coverOrder = SortingOrderOf(rt);
+				int targetOrder = SortingOrderOf(target);
+				if (coverOrder != targetOrder)
+				{
+					if (coverOrder > targetOrder)
+					{
+						return true;
+					}
+					continue;
+				}
+				List<Transform> coverPath = PathOf(rt);
+				List<Transform> targetPath = PathOf(target);
+				for (int i = 0; i < coverPath.Count && i < targetPath.Count; i++)
+				{
+					if (coverPath[i] != targetPath[i])
+					{
+						if (DrawIndex(coverPath[i]) > DrawIndex(targetPath[i]))
+						{
+							return true;
+						}
+						break;
+					}
+				}
+			}
+			return false;
+		}
+
+		// The sorting order of the nearest canvas above, 0 without one.
+		static int SortingOrderOf(Transform t)
+		{
+			for (; t != null; t = t.parent)
+			{
+				Canvas canvas = t.GetComponent<Canvas>();
+				if (canvas != null)
+				{
+					return canvas.sortingOrder;
+				}
+			}
+			return 0;
+		}
+
+		// Roots are drawn in the order they were made, so a scene loaded later is drawn over the earlier ones.
+		static int DrawIndex(Transform t)
+		{
+			return t.parent == null ? EngineLoop.GameObjects.IndexOf(t.gameObject) : t.GetSiblingIndex();
+		}
+
+		// The transforms from the root down to this one.
+		static List<Transform> PathOf(Transform t)
+		{
+			List<Transform> path = new List<Transform>();
+			for (; t != null; t = t.parent)
+			{
+				path.Insert(0, t);
+			}
+			return path;
 		}
 
 		// A typed line: the focused input field's text becomes it. False when no input field has the focus.

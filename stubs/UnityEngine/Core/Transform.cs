@@ -259,6 +259,8 @@ namespace UnityEngine
 	{
 		Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 		Vector2 m_SizeDelta = new Vector2(100f, 100f);
+		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+		Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 
 		internal RectTransform()
 		{
@@ -268,6 +270,18 @@ namespace UnityEngine
 		{
 			get { return m_Pivot; }
 			set { m_Pivot = value; }
+		}
+
+		public Vector2 anchorMin
+		{
+			get { return m_AnchorMin; }
+			set { m_AnchorMin = value; }
+		}
+
+		public Vector2 anchorMax
+		{
+			get { return m_AnchorMax; }
+			set { m_AnchorMax = value; }
 		}
 
 		public Vector2 sizeDelta
@@ -300,6 +314,8 @@ namespace UnityEngine
 			{
 				rt.m_Pivot = m_Pivot;
 				rt.m_SizeDelta = m_SizeDelta;
+				rt.m_AnchorMin = m_AnchorMin;
+				rt.m_AnchorMax = m_AnchorMax;
 			}
 		}
 	}

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine rendering classes (Unity engine): Renderer, MeshRenderer, SpriteRenderer, TrailRenderer,
-// Material, Shader, Light, QualitySettings, GUI, SystemInfo, LayerMask, WWW. They keep state; nothing is drawn.
+// Material, Shader, Light, Canvas (its sorting order), QualitySettings, GUI, SystemInfo, LayerMask, WWW. They keep state; nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -158,6 +158,12 @@ namespace UnityEngine
 		[field: SerializeField] public float intensity { get; set; } = 1f;
 		[field: SerializeField] public Color color { get; set; } = Color.white;
 		[field: SerializeField] public float shadowStrength { get; set; } = 1f;
+	}
+
+	// A canvas with a higher sorting order is drawn over the others (see Host.Click).
+	public sealed class Canvas : Behaviour
+	{
+		public int sortingOrder { get; set; }
 	}
 
 	public static class QualitySettings

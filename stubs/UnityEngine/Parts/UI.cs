@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Unity UI): graphics keep colour, text, sprite and fill; Button and Toggle fire their
+// Stand-in for UnityEngine.UI (Unity UI): graphics keep colour, text, sprite, fill and raycast target; Button and Toggle fire their
 // events (also when the host clicks them); InputField keeps text and focus (a click focuses it, Enter ends the edit);
 // layout components keep their settings.
 using System;
@@ -10,8 +10,12 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] private Color _color = Color.white;
+		[SerializeField] private bool _raycastTarget = true;
 
 		public virtual Color color { get { return _color; } set { _color = value; } }
+
+		// A target that covers: see Host.Click.
+		public bool raycastTarget { get { return _raycastTarget; } set { _raycastTarget = value; } }
 	}
 
 	public abstract class MaskableGraphic : Graphic
