@@ -60,6 +60,15 @@ internal static class Program
 					Host.SetScrollDelta(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture));
 					Host.Run(SettleTime, FrameTime);
 					break;
+				case "turn":
+					var turned = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+					var knob = GameObject.Find(turned[0]);
+					if (knob == null || knob.GetComponent<Klak.UI.Knob>() == null)
+						Console.WriteLine($"no knob named {turned[0]}");
+					else
+						knob.GetComponent<Klak.UI.Knob>().value = float.Parse(turned[1], System.Globalization.CultureInfo.InvariantCulture);
+					Host.Run(SettleTime, FrameTime);
+					break;
 				case "wait":
 					Host.Run(float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture), FrameTime);
 					break;
@@ -72,7 +81,7 @@ internal static class Program
 				case "quit":
 					return 0;
 				default:
-					Console.WriteLine("commands: key <KeyCode>, swipe <up|down|left|right>, click <name>, hold <KeyCode> <seconds>, wheel <delta>, type <text>, wait <seconds>, screen <width> <height>, show, prefs, quit");
+					Console.WriteLine("commands: key <KeyCode>, swipe <up|down|left|right>, click <name>, hold <KeyCode> <seconds>, wheel <delta>, turn <knob> <value>, type <text>, wait <seconds>, screen <width> <height>, show, prefs, quit");
 					break;
 			}
 		}
@@ -133,7 +142,9 @@ internal static class Program
 		var level = levels.CurrentLevel;
 		text.AppendLine($"progress {scene.GameProgress.Progress}  level {(level != null ? level.Number.ToString() : "-")}  score {scene.SettingsController.Score}");
 		var rig = Camera.main != null ? Camera.main.transform.parent.parent : null;
-		text.AppendLine($"camera {scene.CameraController.CurrentPoint}  at {(rig != null ? rig.position.ToString() : "-")}");
+		var cube = scene.transform.Find("Cube");
+		var motion = cube.GetComponent<Klak.Motion.BrownianMotion>();
+		text.AppendLine($"camera {scene.CameraController.CurrentPoint}  at {(rig != null ? rig.position.ToString() : "-")}  fov {(Camera.main != null ? Camera.main.fieldOfView : 0f):F1}  cube noise {motion.positionAmplitude} frequency {motion.positionFrequency} eyes {cube.GetComponent<Animator>().GetFloat("EyeSpeed")}");
 		var sound = scene.SoundManager.Settings;
 		var settings = scene.SettingsController;
 		var pitch = sound.PitchingAudioMixers[0].GetFloat("Pitch", out var value) ? value : 1f;
@@ -156,6 +167,10 @@ internal static class Program
 			if (screen != null && screen.gameObject.activeSelf)
 				text.AppendLine(name.ToLowerInvariant() + " " + string.Join(" / ", screen.GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).Where(t => t != "")));
 		}
+
+		var tests = UnityEngine.Object.FindObjectOfType<TestButtonsController>();
+		if (tests != null)
+			text.AppendLine($"swipe knobs {tests.SwipeThresholdLabel.text} / {tests.SwipeSpeedLabel.text}");
 
 		var desk = scene.DeskController;
 		var label = "desk";

@@ -23,9 +23,9 @@ public static partial class MainScene
 		tests.Buttons = UiAdd<GridLayoutGroup>(panel, "Buttons");
 		tests.SwipeThresholdLabel = UiAdd<Text>(panel, "SwipeThresholdLabel");
 		tests.SwipeSpeedLabel = UiAdd<Text>(panel, "SwipeSpeedLabel");
-		tests.SwipeThresholdKnob = UiAdd<Klak.UI.Knob>(panel, "SwipeThresholdKnob");
-		tests.SwipeSpeedKnob = UiAdd<Klak.UI.Knob>(panel, "SwipeSpeedKnob");
-		tests.SwipeSpeedKnob.maxValue = 50;
+		// Each knob starts at the setting in use and sends its value to the setter, which writes the label.
+		tests.SwipeThresholdKnob = DebugKnob(panel, "SwipeThresholdKnob", 1f, scene.GameplaySettings.SwipeThreshold, value => tests.SwipeThreshold = value);
+		tests.SwipeSpeedKnob = DebugKnob(panel, "SwipeSpeedKnob", 50f, scene.GameplaySettings.SwipeFollowSpeed, value => tests.SwipeSpeed = value);
 		var grid = tests.Buttons.transform;
 		DebugButton(grid, "SwipeQuadOn", "Quad on", tests.SwipeQuadOn);
 		DebugButton(grid, "SwipeQuadOff", "Quad off", tests.SwipeQuadOff);
@@ -88,6 +88,16 @@ public static partial class MainScene
 		Set(text, "_pieceMass", new RangeFloat(1f, 1f));
 		Set(text, "_forceImpulse", new RangeVector3 { Left = new Vector3(-1f, 1f, 0f), Right = new Vector3(1f, 3f, 0f) });
 		Set(debug.gameObject.AddComponent<TestPhraseController>(), "_fracturedText", text);
+	}
+
+	private static Klak.UI.Knob DebugKnob(Transform parent, string name, float maxValue, float value, UnityAction<float> setter)
+	{
+		var knob = UiAdd<Klak.UI.Knob>(parent, name);
+		knob.maxValue = maxValue;
+		knob.value = value;
+		knob.target = knob.gameObject.AddComponent<Klak.Wiring.FloatOut>();
+		knob.target.floatEvent.AddListener(setter);
+		return knob;
 	}
 
 	private static Button DebugButton(Transform parent, string name, string caption, UnityAction action)

@@ -255,7 +255,8 @@ public static partial class MainScene
 	/// <summary>
 	/// Subtitles (on "UI", as the camera and the Cube call it while its screen is hidden) with its
 	/// texts, text fade, progress bar, the two babbling speech generators, the cue templates and the
-	/// outputs they drive (camera pivot, field of view), and the hold-to-skip button.
+	/// outputs they drive (camera pivot, field of view, the Cube's noise motion and eyes), and the
+	/// hold-to-skip button.
 	/// </summary>
 	private static void BuildUiSubtitles(GameScene scene, Transform root, Transform prefabs, Transform ui, UIManager manager)
 	{
@@ -276,9 +277,21 @@ public static partial class MainScene
 		Set(fov, "_value", camera.fieldOfView);
 		Get<UnityEvent<float>>(fov, "_outputEvent").AddListener(value => camera.fieldOfView = value);
 		Set(subtitles, "_fovFloatFilter", fov);
-		foreach (var output in new[] { "_cubeNoiseAmountFloatOut", "_cubeNoiseFrequencyFloatOut", "_eyeSpeedFloatOut" })
+		// The noise cue drives the Cube's noise motion (amount and frequency) and its eyes' animation speed.
+		var cube = root.Find("Cube").gameObject;
+		var motion = cube.AddComponent<Klak.Motion.BrownianMotion>();
+		motion.positionAmplitude = 0.02f;
+		motion.rotationAmplitude = 0f;
+		var eyes = cube.AddComponent<AnimatorParameterOut>();
+		Set(eyes, "_animator", cube.AddComponent<Animator>());
+		Set(eyes, "_parameterName", "EyeSpeed");
+		var outputs = new UnityAction<float>[] { value => motion.positionAmplitude = value, value => motion.positionFrequency = value, value => eyes.parameter = value };
+		var names = new[] { "_cubeNoiseAmountFloatOut", "_cubeNoiseFrequencyFloatOut", "_eyeSpeedFloatOut" };
+		for (var i = 0; i < names.Length; i++)
 		{
-			Set(subtitles, output, ui.gameObject.AddComponent<FloatOut>());
+			var output = ui.gameObject.AddComponent<FloatOut>();
+			output.floatEvent.AddListener(outputs[i]);
+			Set(subtitles, names[i], output);
 		}
 		Set(subtitles, "_camera", new[] { UiCue("Rotation"), UiCue("Position"), UiCue("FOV") });
 		Set(subtitles, "_cubeNoise", new[] { UiCue("Noise") });

@@ -1,4 +1,4 @@
-// Stand-in for Klak UI (Keijiro's UI controls for Klak Wiring): Button driving a ButtonInput node, Knob holding its range.
+// Stand-in for Klak UI (Keijiro's UI controls for Klak Wiring): Button driving a ButtonInput node, Knob sending its value to a FloatOut node.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -19,8 +19,41 @@ namespace Klak.UI
 		}
 	}
 
+	/// <summary>
+	/// A turned knob: its value stays within minValue..maxValue and goes to the target node's input when
+	/// the knob starts and whenever it changes.
+	/// </summary>
 	public class Knob : Selectable
 	{
+		public float minValue;
 		public float maxValue = 1f;
+		public Klak.Wiring.FloatOut target;
+
+		[SerializeField] private float _value;
+
+		public float value
+		{
+			get { return _value; }
+			set
+			{
+				value = Mathf.Clamp(value, minValue, maxValue);
+				if (value == _value)
+					return;
+				_value = value;
+				Send();
+			}
+		}
+
+		protected override void Start()
+		{
+			base.Start();
+			Send();
+		}
+
+		private void Send()
+		{
+			if (target != null)
+				target.input = _value;
+		}
 	}
 }

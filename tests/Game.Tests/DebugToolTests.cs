@@ -56,6 +56,29 @@ namespace Game.Tests
 			Assert.Equal(2, GameScene.Instance.LevelController.CurrentLevel.Number);
 		}
 
+		/// <summary>The swipe knobs start at the settings in use; a turned knob stops at its range's end and its
+		/// setter changes the swipe a move needs.</summary>
+		[Fact]
+		public void TurningTheThresholdKnobChangesTheSwipeAMoveNeeds()
+		{
+			var scene = StartWith(new[] { "DalsazaActivator.AmIDalsaza" });
+			Host.Click("Continue");
+			TestGame.Run(3f);
+			var tests = Object.FindObjectOfType<TestButtonsController>();
+			Assert.Equal("Threshold: 0.05 Speed: 20", tests.SwipeThresholdLabel.text + " " + tests.SwipeSpeedLabel.text);
+
+			tests.SwipeThresholdKnob.value = 5f;
+			Assert.Equal("Threshold: 1.00", tests.SwipeThresholdLabel.text);
+			var desk = DeskTests.Deal(scene, 1, "....A", ".....", ".....", ".....", ".....");
+			DeskTests.Drag(desk, Vector2.left, 0.8f, 0.3f);
+			TestGame.Run(1f);
+			Assert.Equal('A', DeskTests.Show(desk)[4]);
+			tests.SwipeThresholdKnob.value = 0.05f;
+			DeskTests.Drag(desk, Vector2.left, 0.8f, 0.3f);
+			TestGame.Run(1f);
+			Assert.Equal('A', DeskTests.Show(desk)[3]);
+		}
+
 		[Fact]
 		public void TheTestButtonsStayHiddenWithoutTheDevelopersFlag()
 		{

@@ -56,6 +56,26 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The first phrase's cues narrow the view, turn the camera and stir the Cube, then bring them back.</summary>
+		[Fact]
+		public void APhrasesCuesMoveTheCameraAndTheCubeAndBringThemBack()
+		{
+			var scene = PassLevel1Puzzle();
+			var motion = scene.transform.Find("Cube").GetComponent<Klak.Motion.BrownianMotion>();
+			var eyes = scene.transform.Find("Cube").GetComponent<Animator>();
+			for (var i = 0; i < 40 && motion.positionAmplitude != 0.1f; i++)
+				TestGame.Run(0.5f);
+			TestGame.Run(1.5f);
+			Assert.Equal(new[] { 0.1f, 1f, 3f }, new[] { motion.positionAmplitude, motion.positionFrequency, eyes.GetFloat("EyeSpeed") });
+			Assert.True(Camera.main.fieldOfView < 52f);
+			Assert.Equal(5f, Camera.main.transform.parent.localEulerAngles.y, 2);
+
+			TestGame.Run(4f);
+			Assert.Equal(new[] { 0.02f, 0.2f, 1f }, new[] { motion.positionAmplitude, motion.positionFrequency, eyes.GetFloat("EyeSpeed") });
+			Assert.Equal(60f, Camera.main.fieldOfView, 1);
+			Assert.Equal(Vector3.zero, Camera.main.transform.parent.localPosition);
+		}
+
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
