@@ -213,8 +213,8 @@ public static partial class MainScene
 	}
 
 	/// <summary>
-	/// A tile template: Tile and its skin on the root, the model under "Group" (the unfractured body and
-	/// the inactive fractured piece that flies off when the tile explodes), and "Effects" with the
+	/// A tile template: Tile and its skin on the root, the model under "Group" (swaying idly; the unfractured
+	/// body and the inactive fractured piece that flies off when the tile explodes), and "Effects" with the
 	/// highlight slot and its Animator. A tile teleported out of a portal entrance is destroyed.
 	/// </summary>
 	private static GameObject DeskTile<TSkin>(Transform prefabs, string name) where TSkin : MainGameplayTileSkin
@@ -222,6 +222,9 @@ public static partial class MainScene
 		var tile = Add<Tile>(prefabs, name);
 		var skin = tile.gameObject.AddComponent<TSkin>();
 		var group = Node(tile.transform, "Group");
+		// The idle sway that the skin stops while the tile goes into a trap.
+		group.gameObject.AddComponent<PositionOscillator>();
+		group.gameObject.AddComponent<RotationOscillator>();
 		var fractured = DeskModel(group, "Unfractured", "Fractured");
 		fractured.AddComponent<Rigidbody>().isKinematic = true;
 		fractured.SetActive(false);

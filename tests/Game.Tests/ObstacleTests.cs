@@ -44,6 +44,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ATileSwaysIdlyUntilItHeadsIntoATrap()
+		{
+			var desk = DeskTests.Deal(DeskTests.StartFirstBoard(), 1, ".tA..", ".....", ".....", ".....", "....B");
+			var group = desk.Cells[2].Tile.transform.Find("Group");
+			var sway = group.localPosition;
+			TestGame.Run(0.5f);
+			Assert.NotEqual(sway, group.localPosition);
+
+			DeskTests.Press(KeyCode.LeftArrow);
+			Assert.False(group.GetComponent<Fentalia.PositionOscillator>().enabled || group.GetComponent<Fentalia.RotationOscillator>().enabled);
+			Assert.Equal(Vector3.zero, group.localPosition);
+		}
+
+		[Fact]
 		public void BarriersAndBarrierStonesBlockStonesMoveAndOneDirectionStonesMoveOnlyTheirWay()
 		{
 			var desk = DeskTests.Deal(DeskTests.StartFirstBoard(), 1, "#A.X.", ".S.XA", ".V...", ".H...", ".....");

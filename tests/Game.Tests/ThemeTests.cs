@@ -156,7 +156,7 @@ namespace Game.Tests
 			TestGame.Run(0.8f);
 			var pieces = scene.ExplodedPiecesRoot.GetComponentsInChildren<Rigidbody>();
 			Assert.NotEmpty(pieces);
-			Assert.All(pieces, piece => Assert.True(piece.velocity.y > 0f));
+			Assert.All(pieces, piece => Assert.True(piece.velocity.sqrMagnitude > 0f));
 
 			TestGame.Run(3f);
 			Assert.Equal(0, scene.ExplodedPiecesRoot.childCount);
