@@ -62,11 +62,12 @@ internal static class Program
 					break;
 				case "turn":
 					var turned = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-					var knob = GameObject.Find(turned[0]);
-					if (knob == null || knob.GetComponent<Klak.UI.Knob>() == null)
+					var knobObject = GameObject.Find(turned[0]);
+					var knob = knobObject != null ? knobObject.GetComponent<Klak.UI.Knob>() : null;
+					if (knob == null)
 						Console.WriteLine($"no knob named {turned[0]}");
 					else
-						knob.GetComponent<Klak.UI.Knob>().value = float.Parse(turned[1], System.Globalization.CultureInfo.InvariantCulture);
+						knob.value = float.Parse(turned[1], System.Globalization.CultureInfo.InvariantCulture);
 					Host.Run(SettleTime, FrameTime);
 					break;
 				case "wait":

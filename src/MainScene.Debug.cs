@@ -95,8 +95,7 @@ public static partial class MainScene
 		var knob = UiAdd<Klak.UI.Knob>(parent, name);
 		knob.maxValue = maxValue;
 		knob.value = value;
-		knob.target = knob.gameObject.AddComponent<Klak.Wiring.FloatOut>();
-		knob.target.floatEvent.AddListener(setter);
+		knob.target = Output(knob.gameObject, setter);
 		return knob;
 	}
 

@@ -285,14 +285,9 @@ public static partial class MainScene
 		var eyes = cube.AddComponent<AnimatorParameterOut>();
 		Set(eyes, "_animator", cube.AddComponent<Animator>());
 		Set(eyes, "_parameterName", "EyeSpeed");
-		var outputs = new UnityAction<float>[] { value => motion.positionAmplitude = value, value => motion.positionFrequency = value, value => eyes.parameter = value };
-		var names = new[] { "_cubeNoiseAmountFloatOut", "_cubeNoiseFrequencyFloatOut", "_eyeSpeedFloatOut" };
-		for (var i = 0; i < names.Length; i++)
-		{
-			var output = ui.gameObject.AddComponent<FloatOut>();
-			output.floatEvent.AddListener(outputs[i]);
-			Set(subtitles, names[i], output);
-		}
+		Set(subtitles, "_cubeNoiseAmountFloatOut", Output(ui.gameObject, value => motion.positionAmplitude = value));
+		Set(subtitles, "_cubeNoiseFrequencyFloatOut", Output(ui.gameObject, value => motion.positionFrequency = value));
+		Set(subtitles, "_eyeSpeedFloatOut", Output(ui.gameObject, value => eyes.parameter = value));
 		Set(subtitles, "_camera", new[] { UiCue("Rotation"), UiCue("Position"), UiCue("FOV") });
 		Set(subtitles, "_cubeNoise", new[] { UiCue("Noise") });
 		Set(subtitles, "_specialEvents", new[] { UiCue("Wait") });

@@ -127,6 +127,8 @@ namespace UnityEngine
 		// before its children; a click on a cover's ancestor or child reaches it as Unity passes it up the hierarchy.
 		static bool IsCovered(Transform target)
 		{
+			int targetOrder = SortingOrderOf(target);
+			List<Transform> targetPath = PathOf(target);
 			foreach (Component c in EngineLoop.Components)
 			{
 				UI.Graphic cover = c as UI.Graphic;
@@ -137,7 +139,6 @@ namespace UnityEngine
 					continue;
 				}
 				int coverOrder = SortingOrderOf(rt);
-				int targetOrder = SortingOrderOf(target);
 				if (coverOrder != targetOrder)
 				{
 					if (coverOrder > targetOrder)
@@ -147,7 +148,6 @@ namespace UnityEngine
 					continue;
 				}
 				List<Transform> coverPath = PathOf(rt);
-				List<Transform> targetPath = PathOf(target);
 				for (int i = 0; i < coverPath.Count && i < targetPath.Count; i++)
 				{
 					if (coverPath[i] != targetPath[i])
