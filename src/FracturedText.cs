@@ -73,12 +73,12 @@ public class FracturedText : MonoBehaviour
 
     /// <summary>
     /// Puts pieces back at the local pose captured in Awake and makes them kinematic again.
-    /// Coroutines already waiting are not stopped, so a delayed piece can still be released after a
-    /// restore.
+    /// Coroutines already waiting are stopped, so no delayed piece is released after a restore.
     /// </summary>
     public void Restore()
     {
         _isExploding = false;
+        StopAllCoroutines();
 
         // Unregister first so the remover no longer acts on pieces that are about to be shown
         // again.
@@ -221,7 +221,7 @@ public class FracturedText : MonoBehaviour
         piece.Body.angularDrag = _pieceAngularDrag.Random;
         piece.Body.AddExplosionForce(_explosionForce.Random, position, _explosionRadius.Random);
 
-        piece.Body.AddForce(_forceImpulse.Random, ForceMode.Acceleration);
-        piece.Body.AddTorque(_torqueImpulse.Random, ForceMode.Acceleration);
+        piece.Body.AddForce(_forceImpulse.Random, ForceMode.VelocityChange);
+        piece.Body.AddTorque(_torqueImpulse.Random, ForceMode.VelocityChange);
     }
 }

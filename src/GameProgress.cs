@@ -162,8 +162,13 @@ public class GameProgress : InspectorPropertiesScriptable
 
         if (OverwriteProgress)
         {
-            // Goes through the setter, so the override is persisted and pushed to storage.
+            // Goes through the setter, so the override is persisted; storage takes it even when it
+            // is lower, as RestartGame does, so the sync below does not raise it back.
             Progress = InitialProgress;
+            if (_storageProvider != null && !DontSync)
+            {
+                _storageProvider.GameProgress = InitialProgress;
+            }
         }
         else
         {

@@ -199,11 +199,16 @@ public class Level11 : Level
 
     public override void DeskOnDeactivated(object sender, EventArgs eventArgs)
     {
+        // A board stopped before DeskOnRemoved closed the collected key closes it here, so the
+        // last door is not closed as if a next level followed.
+        if (IsOpened)
+            Close();
+
         base.DeskOnDeactivated(sender, eventArgs);
         
-        // Restores the looped sound at index 11 after a board ends, replacing any borrowed sibling
-        // sound.
-        GameScene.Instance.SoundManager.PlayLoopedSfx(11, null, true);
+        // Restores this level's own looped sound after a board ends, replacing any borrowed
+        // sibling sound; sound indexes are level number minus one.
+        GameScene.Instance.SoundManager.PlayLoopedSfx(Number - 1, null, true);
     }
 
     protected override void OnDestroy()

@@ -22,6 +22,7 @@ public class NonCurvedPathMover : MonoBehaviour
         _onComplete = onComplete;
         _onCompleteTarget = onCompleteTarget;
         _events = events;
+        _currentPoint = 0;
 		
         CalculateTotalPathLength();
         DoMove();
@@ -50,8 +51,10 @@ public class NonCurvedPathMover : MonoBehaviour
 		
         if (_path.Length > _currentPoint + 1)
         {
-            // iTween calls DoMove by name when this segment ends, which chains the next point.
+            // iTween calls DoMove by name on this mover when this segment ends, which chains the
+            // next point.
             hash.Add("oncomplete", "DoMove");
+            hash.Add("oncompletetarget", gameObject);
         }
         else
         {

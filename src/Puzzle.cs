@@ -424,7 +424,7 @@ public class Puzzle : MonoBehaviour
             }
         }
 
-        if (_puzzleButtonRoot != null)
+        if (_puzzleButtonRoot != null && _puzzleButtonRoot.childCount != 0)
         {
             // Only the first child of the button root is checked.
             var buttonTransform = _puzzleButtonRoot.GetChild(0);

@@ -223,7 +223,8 @@ public class RoomController : MonoBehaviour
         _previousStateNumber = StateNumber;
         StateNumber = stateNumber;
 
-        // Named so that StopRoomStateTransition can stop it.
+        // A running transition is stopped first; named so that StopRoomStateTransition can stop it.
+        StopRoomStateTransition();
         Hashtable ht = iTween.Hash("from", 0f, "to", 1f, "time", transitionTime, "easetype", _gameplaySettings.RoomTransitionEasing, "onupdate", "OnRoomStateTransitionUpdate", "name", RoomStateTransition);
         iTween.ValueTo(gameObject, ht);
     }

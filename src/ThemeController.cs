@@ -250,14 +250,16 @@ public class ThemeController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Blends from the current state to the given one; a new call restarts from whatever state was
-    /// last set as current.
+    /// Blends from the current state to the given one; a new call stops a running blend and
+    /// restarts from whatever state was last set as current.
     /// </summary>
     public void RunStateTransition(int state, float transitionTime) {
         _previousState = _currentState;
         _currentState = state;
 
         SetBackground(_currentState);
+
+        iTween.StopByName(gameObject, StateTransitionName);
 
         var args = iTween.Hash(
             "name", StateTransitionName, "from", 0f, "to", 1f, "time", transitionTime, "easetype",

@@ -130,7 +130,8 @@ public class Tile : MonoBehaviour
         var newTile = Instantiate(this, MyTransform.parent, false);
         newTile.gameObject.name           = gameObject.name;
         newTile.Bonus                     = Bonus;
-        newTile.Skin.SetupCloneFrom(Skin);
+        if (newTile.Skin != null)
+            newTile.Skin.SetupCloneFrom(Skin);
         newTile.Type                      = _type;
         newTile.IceCounter                = IceCounter;
         newTile.AnnihilationCounter       = AnnihilationCounter;

@@ -86,9 +86,10 @@ public class TimeController : MonoBehaviour
         float timeScale = Time.timeScale;
 
         // The delay is scaled by the slowed time scale. iTween counts it in scaled time, so this
-        // makes the slow part last about duration in real seconds.
+        // makes the slow part last about duration in real seconds. The tween starts from the own
+        // scale, since SloMoUpdate's setter applies the cheater factor again.
         var hash = iTween.Hash(
-            "from", timeScale,
+            "from", _timeScale,
             "to", 1f,
             "delay", _sloMoDuration * timeScale,
             "time", SloMoTransitionTime,

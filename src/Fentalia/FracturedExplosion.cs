@@ -57,11 +57,13 @@ namespace Fentalia
 
         /// <summary>
         /// Puts pieces back at the local pose taken in OnEnable and makes them kinematic so they
-        /// stay there; zeroing the constant force and torque stops FixedUpdate from pushing them.
+        /// stay there; zeroing the constant force and torque stops FixedUpdate from pushing them,
+        /// and stopping the coroutines keeps stages still waiting on a delay from flinging them.
         /// </summary>
         public void Restore()
         {
             _isExploded = false;
+            StopAllCoroutines();
             int i = _pieces.Length;
             while (--i >= 0)
             {

@@ -27,6 +27,8 @@ namespace Fentalia
 		{
 			_isPlaying = true;
 
+			// A call scheduled by an earlier Play is dropped, so only one chain runs.
+			CancelInvoke("DoPlay");
 			DoPlay();
 		}
 

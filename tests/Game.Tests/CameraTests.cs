@@ -143,6 +143,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APathMoverTakesAnotherObjectToTheEndOfEachNewPath()
+		{
+			TestGame.Start(TestGame.NewFolder());
+			var mover = new GameObject("Mover").AddComponent<NonCurvedPathMover>();
+			var moved = new GameObject("Moved");
+			foreach (var end in new[] { 3f, -3f })
+			{
+				var path = new[] { new Vector3(end / 3f, 0f, 0f), new Vector3(end * 2f / 3f, 0f, 0f), new Vector3(end, 0f, 0f) };
+				mover.Move(path, moved, iTween.Hash("time", 1f), null, null);
+				TestGame.Run(2f);
+				Assert.Equal(end, moved.transform.position.x, 3);
+			}
+		}
+
+		[Fact]
 		public void ADragPastTheRoomsStartSpringsBackToIt()
 		{
 			StartAt(7);

@@ -160,6 +160,9 @@ namespace Game.Tests
 			Assert.True(phrase.IsExploding);
 			Host.Click("TestButton(Clone)");
 			Assert.False(phrase.IsExploding);
+			// No piece still waiting on its delay is released after the restore.
+			TestGame.Run(1f);
+			Assert.All(phrase.GetComponentsInChildren<Rigidbody>(), body => Assert.True(body.isKinematic));
 		}
 	}
 }

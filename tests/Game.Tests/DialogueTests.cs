@@ -76,6 +76,30 @@ namespace Game.Tests
 			Assert.Equal(Vector3.zero, Camera.main.transform.parent.localPosition);
 		}
 
+		[Fact]
+		public void TalkingAgainWhileTalkingKeepsOneBabbleAtItsPace()
+		{
+			var scene = TestGame.Start(TestGame.NewFolder());
+			var subtitles = scene.UIManager.GetComponent<Subtitles>();
+			var times = new System.Collections.Generic.List<float>();
+			System.Action<string> logged = line => { if (line.Contains("cube text talk sfx")) times.Add(Time.time); };
+			Host.Logged += logged;
+			try
+			{
+				subtitles.IsSpeaking = true;
+				subtitles.IsSpeaking = true;
+				TestGame.Run(3f);
+			}
+			finally
+			{
+				Host.Logged -= logged;
+			}
+			// Both calls babble at once; after that one babble at a time, at least 0.15 s apart.
+			Assert.True(times.Count > 10);
+			for (var i = 2; i < times.Count; i++)
+				Assert.True(times[i] - times[i - 1] > 0.149f);
+		}
+
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]

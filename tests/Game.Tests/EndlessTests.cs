@@ -74,6 +74,43 @@ namespace Game.Tests
 			Assert.Equal(11, endless.EnvironmentLevelNumber);
 		}
 
+		/// <summary>
+		/// Back between the endless key's match and its board's removal: the key closes all the same,
+		/// the last door stays and plays on with its own looped sound.
+		/// </summary>
+		[Fact]
+		public void ABoardLeftAsTheEndlessKeyOpensClosesTheKeyAndKeepsTheDoor()
+		{
+			var scene = Start(11, keyBoard: true);
+			var endless = (Level11)scene.LevelController.CurrentLevel;
+			Host.Click("Door11");
+			TestGame.Run(8f);
+			Host.PressKey(KeyCode.LeftArrow);
+			TestGame.Run(2f);
+			Host.PressKey(KeyCode.UpArrow);
+			for (var i = 0; i < 300 && !endless.IsOpened; i++)
+				Host.Frame(TestGame.FrameTime);
+			Assert.True(endless.IsOpened);
+
+			var errors = 0;
+			System.Action<string> logged = line => errors += line.StartsWith("Exception") ? 1 : 0;
+			Host.Logged += logged;
+			try
+			{
+				Back();
+			}
+			finally
+			{
+				Host.Logged -= logged;
+			}
+			Assert.Equal(0, errors);
+			Assert.Equal(1, endless.ClosedKeysCount);
+			Assert.Equal(10, MainScene.Get<int>(MainScene.Get<object>(scene.SoundManager, "_loopedSfx"), "Index"));
+			Assert.True(Host.Click("Door11"));
+			TestGame.Run(8f);
+			Assert.True(scene.DeskController.IsPlaying);
+		}
+
 		[Fact]
 		public void ThePoolHoldsTheEndlessBoardsOfEveryPlayedLevel()
 		{

@@ -111,6 +111,20 @@ namespace Game.Tests
 			Assert.Same(from, theme.SelectedTheme.States[theme.GetPreviousStateNumber()]);
 		}
 
+		[Fact]
+		public void ANewStateChangeStopsTheRunningBlendOfTheThemeAndOfTheRoom()
+		{
+			var scene = TestGame.Start(TestGame.NewFolder());
+			scene.ThemeController.RunStateTransition(5, 2f);
+			scene.RoomController.SetCurrentStateInTime(2, 2f);
+			TestGame.Run(0.5f);
+			scene.ThemeController.RunStateTransition(4, 2f);
+			scene.RoomController.SetCurrentStateInTime(3, 2f);
+			TestGame.Run(0.5f);
+			Assert.Single(scene.ThemeController.GetComponents<iTween>(), tween => tween._name == "stateTransition");
+			Assert.Single(scene.RoomController.GetComponents<iTween>(), tween => tween._name == "RoomStateTransition");
+		}
+
 		[Theory]
 		// Own values win; the parent's fill the rest (gravity too), the force and radius of an explosion together.
 		[InlineData(ExplosionFieldsMask.Mass, ExplosionFieldsMask.Mass | ExplosionFieldsMask.Drag | ExplosionFieldsMask.Explosion | ExplosionFieldsMask.UseGravity, 2f, 3f, 40f)]
