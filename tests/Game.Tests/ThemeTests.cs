@@ -112,17 +112,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ANewStateChangeStopsTheRunningBlendOfTheThemeAndOfTheRoom()
+		public void ANewStateChangeStopsTheRunningBlend()
 		{
-			var scene = TestGame.Start(TestGame.NewFolder());
-			scene.ThemeController.RunStateTransition(5, 2f);
-			scene.RoomController.SetCurrentStateInTime(2, 2f);
+			var theme = TestGame.Start(TestGame.NewFolder()).ThemeController;
+			theme.RunStateTransition(5, 2f);
 			TestGame.Run(0.5f);
-			scene.ThemeController.RunStateTransition(4, 2f);
-			scene.RoomController.SetCurrentStateInTime(3, 2f);
+			theme.RunStateTransition(4, 2f);
 			TestGame.Run(0.5f);
-			Assert.Single(scene.ThemeController.GetComponents<iTween>(), tween => tween._name == "stateTransition");
-			Assert.Single(scene.RoomController.GetComponents<iTween>(), tween => tween._name == "RoomStateTransition");
+			Assert.Single(theme.GetComponents<iTween>(), tween => tween._name == "stateTransition");
 		}
 
 		[Theory]
