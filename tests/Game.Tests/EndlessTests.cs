@@ -92,18 +92,11 @@ namespace Game.Tests
 				Host.Frame(TestGame.FrameTime);
 			Assert.True(endless.IsOpened);
 
-			var errors = 0;
-			System.Action<string> logged = line => errors += line.StartsWith("Exception") ? 1 : 0;
-			Host.Logged += logged;
-			try
-			{
-				Back();
-			}
-			finally
-			{
-				Host.Logged -= logged;
-			}
-			Assert.Equal(0, errors);
+			var logged = new System.Collections.Generic.List<string>();
+			Host.Logged += logged.Add;
+			Back();
+			Host.Logged -= logged.Add;
+			Assert.DoesNotContain(logged, line => line.StartsWith("Exception"));
 			Assert.Equal(1, endless.ClosedKeysCount);
 			Assert.Equal(10, MainScene.Get<int>(MainScene.Get<object>(scene.SoundManager, "_loopedSfx"), "Index"));
 			Assert.True(Host.Click("Door11"));
