@@ -305,8 +305,8 @@ public class Cell : MonoBehaviour {
 	private void Awake() {
 		MyTransform = transform;
 		// Five slots, one per MoveDirection value handled by the desk.
-		MdRow = new int[5];
-		MdCol = new int[5];
-		MdIndex = new int[5];
+		MdRow = new int[(int)MoveDirection.Count];
+		MdCol = new int[(int)MoveDirection.Count];
+		MdIndex = new int[(int)MoveDirection.Count];
 	}
 }

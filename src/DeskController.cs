@@ -484,8 +484,7 @@ public class DeskController : MonoBehaviour
 
     private void CellsAfterMove(bool isSilent = false)
     {
-        var cells = Cells;
-		foreach (Cell cell in cells)
+        foreach (Cell cell in Cells)
         {
 		    if (cell.Type == CellType.PortalIn && MyPortalInSkin.IsTeleporting)
 		    {
@@ -1024,8 +1023,7 @@ public class DeskController : MonoBehaviour
 				break;
 		}
 
-		Cell result = GetCell(row, col);
-		return result;
+		return GetCell(row, col);
 	}
 
     public void ResetImmediate(DeskSettings settings)
@@ -1266,9 +1264,7 @@ public class DeskController : MonoBehaviour
         var sqrTileDistance = (context.Tile.MyTransform.localPosition - context.SrcPos).sqrMagnitude;
         // This is a ratio of squared lengths, not of lengths. A tile halfway along gives 0.25, and
         // one fully moved gives 1.
-        var moveDistance = sqrTileDistance / sqrDstDistance;
-
-        return moveDistance;
+        return sqrTileDistance / sqrDstDistance;
     }
 
     private void UpdateHighlightingAudio()
@@ -1483,7 +1479,7 @@ public class DeskController : MonoBehaviour
 
         if (tileType == TileType.None)
         {
-            var freeTileTypes = GetFreeTypesTypes(cell);
+            var freeTileTypes = GetFreeTileTypes(cell);
             tileType = freeTileTypes[UnityEngine.Random.Range(0, freeTileTypes.Count)];
         }
 
@@ -1504,11 +1500,10 @@ public class DeskController : MonoBehaviour
 
     public bool IsAnySpecialTile()
     {
-        var specialTilesWithNoneGotIndices = Tiles.Count(t => t.Bonus == Bonus.Special);
-        return specialTilesWithNoneGotIndices >= 1;
+        return Tiles.Count(t => t.Bonus == Bonus.Special) >= 1;
     }
 
-	private IList<TileType> GetFreeTypesTypes(Cell cell)
+	private IList<TileType> GetFreeTileTypes(Cell cell)
 	{
 		var freeTileTypes = new List<TileType>();
 		freeTileTypes.Add(TileType.First);
@@ -1701,27 +1696,27 @@ public class DeskController : MonoBehaviour
             switch (moveDirection)
             {
                 case MoveDirection.Up:
-                    Vector3 worldPointToBottomBorder = _mainCamera.ViewportToWorldPoint(new Vector3(0.5f, 0f, tileDistanceZ));
-                    Vector3 localPointToBottomBorder = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointToBottomBorder);
-                    localPosition.y = localPointToBottomBorder.y - Settings.CellSize;
+                    Vector3 worldPointOnEdge = _mainCamera.ViewportToWorldPoint(new Vector3(0.5f, 0f, tileDistanceZ));
+                    Vector3 localPointOnEdge = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointOnEdge);
+                    localPosition.y = localPointOnEdge.y - Settings.CellSize;
                     break;
 
                 case MoveDirection.Right:
-                    worldPointToBottomBorder = _mainCamera.ViewportToWorldPoint(new Vector3(0f, 0.5f, tileDistanceZ));
-                    localPointToBottomBorder = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointToBottomBorder);
-                    localPosition.x = localPointToBottomBorder.x - Settings.CellSize;
+                    worldPointOnEdge = _mainCamera.ViewportToWorldPoint(new Vector3(0f, 0.5f, tileDistanceZ));
+                    localPointOnEdge = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointOnEdge);
+                    localPosition.x = localPointOnEdge.x - Settings.CellSize;
                     break;
 
                 case MoveDirection.Down:
-                    worldPointToBottomBorder = _mainCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, tileDistanceZ));
-                    localPointToBottomBorder = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointToBottomBorder);
-                    localPosition.y = localPointToBottomBorder.y + Settings.CellSize;
+                    worldPointOnEdge = _mainCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, tileDistanceZ));
+                    localPointOnEdge = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointOnEdge);
+                    localPosition.y = localPointOnEdge.y + Settings.CellSize;
                     break;
 
                 case MoveDirection.Left:
-                    worldPointToBottomBorder = _mainCamera.ViewportToWorldPoint(new Vector3(1f, 0.5f, tileDistanceZ));
-                    localPointToBottomBorder = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointToBottomBorder);
-                    localPosition.x = localPointToBottomBorder.x + Settings.CellSize;
+                    worldPointOnEdge = _mainCamera.ViewportToWorldPoint(new Vector3(1f, 0.5f, tileDistanceZ));
+                    localPointOnEdge = _transform.worldToLocalMatrix.MultiplyPoint3x4(worldPointOnEdge);
+                    localPosition.x = localPointOnEdge.x + Settings.CellSize;
                     break;
 
                 case MoveDirection.None:
@@ -1753,15 +1748,13 @@ public class DeskController : MonoBehaviour
     private float GetZTilePositionBehindCamera()
     {
         var cameraPointLocal = _transform.worldToLocalMatrix.MultiplyPoint3x4(_mainCameraTransform.position);
-        var localPositionZ = cameraPointLocal.z - _showDeskTilesBehindCameraZ;
-        return localPositionZ;
+        return cameraPointLocal.z - _showDeskTilesBehindCameraZ;
     }
 
     private Vector3 GetWorldPointForViewport(float x, float y)
     {
         var distanceToDesk = Vector3.Distance(_mainCamera.transform.position, transform.position);
-        var worldPoint = _mainCamera.ViewportToWorldPoint(new Vector3(x, y, distanceToDesk));
-        return worldPoint;
+        return _mainCamera.ViewportToWorldPoint(new Vector3(x, y, distanceToDesk));
     }
 
 	private bool PlaceTilesAfterMove(bool isEmptyDesk)
@@ -1844,13 +1837,13 @@ public class DeskController : MonoBehaviour
 
         Cell choosenCell;
 
-		Tile invisibleTile = PlaceRandomTileAmongCells(incomeCellsGotMatches[minDestroyedCellsInMatches], out choosenCell, tileType, recommendedBonus);
+		Tile newTile = PlaceRandomTileAmongCells(incomeCellsGotMatches[minDestroyedCellsInMatches], out choosenCell, tileType, recommendedBonus);
 		
 		MovingContextsCount = 0;
 		MovingContexts[MovingContextsCount++] = new MoveTileContext
 		{
-			Tile = invisibleTile,
-			SrcPos = invisibleTile.transform.localPosition,
+			Tile = newTile,
+			SrcPos = newTile.transform.localPosition,
 			DstPos = choosenCell.transform.localPosition,
 			SrcCell = null,
 			DstCell = choosenCell
@@ -1880,12 +1873,12 @@ public class DeskController : MonoBehaviour
     /// </summary>
     private IEnumerator RemoveMatchingTilesAfterAppearing()
     {
-        var deskMatchedEventArgs = new DeskControllerRemovedEventArgs();
-        yield return RemoveMatchingTiles(deskMatchedEventArgs);
+        var deskControllerRemovedEventArgs = new DeskControllerRemovedEventArgs();
+        yield return RemoveMatchingTiles(deskControllerRemovedEventArgs);
 
-        if (deskMatchedEventArgs.TilesCount != 0)
+        if (deskControllerRemovedEventArgs.TilesCount != 0)
         {
-            Removed.Notify(this, deskMatchedEventArgs);
+            Removed.Notify(this, deskControllerRemovedEventArgs);
         }
     }
 
@@ -1898,15 +1891,15 @@ public class DeskController : MonoBehaviour
 
         // assignTile is false, so this tile never belongs to a cell or to Tiles. It flies to a
         // point one cell beyond the far edge and explodes there.
-        Tile invisibleTile = PlaceNewTile(cellToCreateWaste, tileType, Bonus.None, false);
+        Tile wasteTile = PlaceNewTile(cellToCreateWaste, tileType, Bonus.None, false);
 
         // Reuse context slot 0 for the single flying tile. OnTilesMovingUpdate then animates only
         // this tile.
         MovingContextsCount = 0;
         MovingContexts[MovingContextsCount++] = new MoveTileContext
         {
-            Tile = invisibleTile,
-            SrcPos = invisibleTile.transform.localPosition,
+            Tile = wasteTile,
+            SrcPos = wasteTile.transform.localPosition,
             DstPos = _positionsToBreakNewTile[(int)MoveDirection][randomIndex],
             SrcCell = null,
             DstCell = null
@@ -2019,8 +2012,8 @@ public class DeskController : MonoBehaviour
 		    _deskSettings.transform.GetSiblingIndex() != savedObject.Desk ||
 		    _deskSettings.transform.parent.GetSiblingIndex() != savedObject.DeskGroup)
 		{
-			Transform deskSettings = SceneSingleton<GameScene>.Instance.DesksSettings.GetChild(savedObject.DeskGroup);
-			_deskSettings = deskSettings.GetChild(savedObject.Desk).GetComponent<DeskSettings>();
+			Transform deskGroup = SceneSingleton<GameScene>.Instance.DesksSettings.GetChild(savedObject.DeskGroup);
+			_deskSettings = deskGroup.GetChild(savedObject.Desk).GetComponent<DeskSettings>();
 		}
 
         WillShow.Notify(this);
@@ -2254,9 +2247,9 @@ public class DeskController : MonoBehaviour
         // lines of the layout as rows, cells along a line as cols.
         _mdRows = new[] { 0, _rows, _cols, _rows, _cols };
         _mdCols = new[] { 0, _cols, _rows, _cols, _rows };
-		_mdCells = new Cell[5][];
+		_mdCells = new Cell[(int)MoveDirection.Count][];
 
-        const int DIRECTION = (int)MoveDirection.Up;
+        const int DIRECTION_UP = (int)MoveDirection.Up;
 		var cells = new Cell[_count];
         for (int row = 0, ind = 0; row < _rows; row++)
         {
@@ -2265,16 +2258,16 @@ public class DeskController : MonoBehaviour
                 // For Up, the board is read rotated 180 degrees. Layout row 0 is the bottom board
                 // row and layout col 0 is the rightmost column.
                 var cell = Cells[_cols * (_rows - row - 1) + (_cols - col - 1)];
-                cell.MdRow[DIRECTION] = row;
-                cell.MdCol[DIRECTION] = col;
-                cell.MdIndex[DIRECTION] = ind;
+                cell.MdRow[DIRECTION_UP] = row;
+                cell.MdCol[DIRECTION_UP] = col;
+                cell.MdIndex[DIRECTION_UP] = ind;
                 cells[ind] = cell;
             }
         }
 
-        _mdCells[DIRECTION] = cells;
+        _mdCells[DIRECTION_UP] = cells;
         
-        const int DIRECTION2 = (int)MoveDirection.Right;
+        const int DIRECTION_RIGHT = (int)MoveDirection.Right;
         cells = new Cell[_count];
         for (int col = 0, ind = 0; col < _cols; col++)
         {
@@ -2282,29 +2275,29 @@ public class DeskController : MonoBehaviour
             {
                 // For Right, each layout row is a board column read from the bottom row up.
                 var cell = Cells[_cols * (_rows - row - 1) + col];
-                cell.MdRow[DIRECTION2] = col;
-                cell.MdCol[DIRECTION2] = row;
-                cell.MdIndex[DIRECTION2] = ind;
+                cell.MdRow[DIRECTION_RIGHT] = col;
+                cell.MdCol[DIRECTION_RIGHT] = row;
+                cell.MdIndex[DIRECTION_RIGHT] = ind;
                 cells[ind] = cell;
             }
         }
 
-        _mdCells[DIRECTION2] = cells;
+        _mdCells[DIRECTION_RIGHT] = cells;
 
-        const int DIRECTION3 = (int)MoveDirection.Down;
+        const int DIRECTION_DOWN = (int)MoveDirection.Down;
         for ( int i = 0; i < _count; i++ )
         {
             var cell = Cells[i];
-            cell.MdRow[DIRECTION3] = cell.Row;
-            cell.MdCol[DIRECTION3] = cell.Col;
-            cell.MdIndex[DIRECTION3] = i;
+            cell.MdRow[DIRECTION_DOWN] = cell.Row;
+            cell.MdCol[DIRECTION_DOWN] = cell.Col;
+            cell.MdIndex[DIRECTION_DOWN] = i;
         }
 
         // Down uses the natural top-left ordering, so the board array itself is shared rather than
         // copied.
-        _mdCells[DIRECTION3] = Cells;
+        _mdCells[DIRECTION_DOWN] = Cells;
 
-        const int DIRECTION4 = (int)MoveDirection.Left;
+        const int DIRECTION_LEFT = (int)MoveDirection.Left;
         cells = new Cell[_count];
         for (int col = 0, ind = 0; col < _cols; col++)
         {
@@ -2313,19 +2306,19 @@ public class DeskController : MonoBehaviour
                 // For Left, each layout row is a board column read right to left, taken from the
                 // top row down.
                 var cell = Cells[_cols * row + (_cols - col - 1)];
-                cell.MdRow[DIRECTION4] = col;
-                cell.MdCol[DIRECTION4] = row;
-                cell.MdIndex[DIRECTION4] = ind;
+                cell.MdRow[DIRECTION_LEFT] = col;
+                cell.MdCol[DIRECTION_LEFT] = row;
+                cell.MdIndex[DIRECTION_LEFT] = ind;
                 cells[ind] = cell;
             }
         }
 
-        _mdCells[DIRECTION4] = cells;
+        _mdCells[DIRECTION_LEFT] = cells;
 }
 
     private void InitCellsToAddNewTile()
     {
-        _cellsToAddNewTile = new Cell[5][];
+        _cellsToAddNewTile = new Cell[(int)MoveDirection.Count][];
 
         const int DIRECTION_UP = (int)MoveDirection.Up;
         const int DIRECTION_DOWN = (int)MoveDirection.Down;
@@ -2350,7 +2343,7 @@ public class DeskController : MonoBehaviour
 
     private void InitPositionsToBreakNewTile()
     {
-        _positionsToBreakNewTile = new Vector3[5][];
+        _positionsToBreakNewTile = new Vector3[(int)MoveDirection.Count][];
 
         const int DIRECTION_UP = (int)MoveDirection.Up;
         const int DIRECTION_DOWN = (int)MoveDirection.Down;
@@ -2546,7 +2539,7 @@ public class DeskController : MonoBehaviour
 	private static BitArray GetTileTypesContainedInArgs(string args)
 	{
 		// The bit count must exceed every TileType value cast to int, or Set throws.
-		var types = new BitArray(19);
+		var types = new BitArray((int)TileType.Count);
 		string[] typeNames = args.Split(new[] { ',' });
 
 		for (int i = typeNames.Length; --i >= 0; )
@@ -2643,9 +2636,9 @@ public class DeskController : MonoBehaviour
         }
 
         // true while the button is held.
-        bool isMouseButtonUp = Input.GetMouseButton(0);
+        bool isMouseButtonDown = Input.GetMouseButton(0);
 
-        if (isMouseButtonUp)
+        if (isMouseButtonDown)
         {
             if (!_isMouseButtonPressed)
             {

@@ -1,4 +1,5 @@
 using System;
+using Fentalia;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -45,31 +46,31 @@ public class DeskEvents : MonoBehaviour
     {
         // Index 0 is left null on purpose; the indices follow a direction value that starts at 1,
         // with bottom, left, top, right in that order.
-        WasteTiles = new UnityEvent[5];
-        WasteTiles[1] = WasteTileBottom;
-        WasteTiles[2] = WasteTileLeft;
-        WasteTiles[3] = WasteTileTop;
-        WasteTiles[4] = WasteTileRight;
+        WasteTiles = new UnityEvent[(int)MoveDirection.Count];
+        WasteTiles[(int)MoveDirection.Up] = WasteTileBottom;
+        WasteTiles[(int)MoveDirection.Right] = WasteTileLeft;
+        WasteTiles[(int)MoveDirection.Down] = WasteTileTop;
+        WasteTiles[(int)MoveDirection.Left] = WasteTileRight;
 
         // Sparse table indexed by a tile kind value; unlisted slots stay null, so callers must
         // check for null before Invoke.
-        TilesFromCamera = new UnityEvent[19];
-        TilesFromCamera[1] = TileFromCamera;
-        TilesFromCamera[2] = TileFromCamera;
-        TilesFromCamera[3] = TileFromCamera;
-        TilesFromCamera[5] = StoneFromCamera;
-        TilesFromCamera[6] = BarrierFromCamera;
-        TilesFromCamera[7] = DoubleStoneFromCamera;
-        TilesFromCamera[8] = DoubleStoneFromCamera;
-        TilesFromCamera[14] = StoneFromCamera;
-        TilesFromCamera[15] = StoneFromCamera;
+        TilesFromCamera = new UnityEvent[(int)TileType.Count];
+        TilesFromCamera[(int)TileType.First] = TileFromCamera;
+        TilesFromCamera[(int)TileType.Second] = TileFromCamera;
+        TilesFromCamera[(int)TileType.Third] = TileFromCamera;
+        TilesFromCamera[(int)TileType.Stone] = StoneFromCamera;
+        TilesFromCamera[(int)TileType.BarrierStone] = BarrierFromCamera;
+        TilesFromCamera[(int)TileType.VerticalStone] = DoubleStoneFromCamera;
+        TilesFromCamera[(int)TileType.HorizontalStone] = DoubleStoneFromCamera;
+        TilesFromCamera[(int)TileType.PhantomStone] = StoneFromCamera;
+        TilesFromCamera[(int)TileType.LizardStone] = StoneFromCamera;
 
         // Indexed by the MatchType value, so slot 0 is the None case and stays null;
         // ScoreController invokes Matches[(int)CommonMatchType].
-        Matches = new UnityEvent[5];
-        Matches[1] = ThreeMatch;
-        Matches[2] = FourMatch;
-        Matches[3] = FiveMatch;
-        Matches[4] = ComboMatch;
+        Matches = new UnityEvent[(int)MatchType.Count];
+        Matches[(int)MatchType.Three] = ThreeMatch;
+        Matches[(int)MatchType.Four] = FourMatch;
+        Matches[(int)MatchType.Five] = FiveMatch;
+        Matches[(int)MatchType.Combo] = ComboMatch;
     }
 }

@@ -60,9 +60,9 @@ namespace Matching
                 Cell c = _cells[i];
                 if (c.Tile == null) continue;
 
-                uint index = (uint)1 << i;
+                uint bit = (uint)1 << i;
 
-                if ((_mask & index) == index)
+                if ((_mask & bit) == bit)
                 {
                     c.Tile.IsInMatchHighlighting = true;
                     Indices[IndicesCount++] = i;
