@@ -11,8 +11,8 @@ public class AnimationLauncher : MonoBehaviour
   /// </summary>
   public void LaunchAnimation(AnimationEvent animationEvent)
   {
-    var number = animationEvent.intParameter;
-    var animator = Animators[number];
+    var animatorIndex = animationEvent.intParameter;
+    var animator = Animators[animatorIndex];
     var animationName = animationEvent.stringParameter;
 
     animator.Play(animationName);

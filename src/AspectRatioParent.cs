@@ -68,9 +68,9 @@ public class AspectRatioParent : MonoBehaviour
     }
     else
     {
-      foreach (var _transform in _transforms)
+      foreach (var target in _transforms)
       {
-        _transform.SetParent(newParent, false);
+        target.SetParent(newParent, false);
       }
     }
   }

@@ -205,8 +205,7 @@ public class CameraController : MonoBehaviour
     {
         var levelCameraPoint = GetCurrentLevelCameraPoint();
         var aspectRatioCameraPoint = _aspectRatioCameraPoints.First(p => p.CameraPoint == levelCameraPoint);
-        var position = aspectRatioCameraPoint.GetPosition();
-        return position;
+        return aspectRatioCameraPoint.GetPosition();
     }
 
     /// <summary>
@@ -215,10 +214,8 @@ public class CameraController : MonoBehaviour
     /// </summary>
     private CameraPoint GetCurrentLevelCameraPoint()
     {
-        var cameraPoint = CameraPoint.None;
         var levelIndex = _levelController.CurrentLevel.Number;
-        cameraPoint = (CameraPoint) Enum.Parse(typeof(CameraPoint), "World" + levelIndex);
-        return cameraPoint;
+        return (CameraPoint) Enum.Parse(typeof(CameraPoint), "World" + levelIndex);
     }
 
     /// <summary>
@@ -359,8 +356,7 @@ public class CameraController : MonoBehaviour
         if (_fromPoint == CameraPoint.Room && CurrentPoint != CameraPoint.Room)
         {
             var middlePosition = new Vector3(finalPosition.x, _mainCamera.position.y, _mainCamera.position.z);
-            var path = new[] {middlePosition, finalPosition};
-            return path;
+            return new[] {middlePosition, finalPosition};
         }
 
         // World to puzzle passes back through the room point first, then aligns x at room height
@@ -371,15 +367,13 @@ public class CameraController : MonoBehaviour
                 .First(p => p.CameraPoint == CameraPoint.Room)
                 .GetPosition(true);
             var middlePosition = new Vector3(finalPosition.x, roomPosition.y, roomPosition.z);
-            var path = new[] {roomPosition, middlePosition, finalPosition};
-            return path;
+            return new[] {roomPosition, middlePosition, finalPosition};
         }
 
         if (IsPuzzleCameraPoint(_fromPoint) && CurrentPoint == CameraPoint.Cube)
         {
             var middlePosition = new Vector3(_mainCamera.position.x, finalPosition.y, finalPosition.z);
-            var path = new[] {middlePosition, finalPosition};
-            return path;
+            return new[] {middlePosition, finalPosition};
         }
 
         if (_fromPoint == CameraPoint.Cube && CurrentPoint == CameraPoint.Room)
@@ -387,8 +381,7 @@ public class CameraController : MonoBehaviour
             // Cube to room is a single waypoint keeping x and y with the target z; the target's x
             // and y are not used.
             var middlePosition = new Vector3(_mainCamera.position.x, _mainCamera.position.y, finalPosition.z);
-            var path = new[] {middlePosition};
-            return path;
+            return new[] {middlePosition};
         }
         
         if (_fromPoint == CameraPoint.Room && CurrentPoint == CameraPoint.Room)

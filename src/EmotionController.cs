@@ -78,8 +78,7 @@ public class EmotionController : MonoBehaviour
     {
         Emotion emotion;
         // Unknown ids do nothing, and no started or finished event fires.
-        bool containsKey = _emotionsDict.TryGetValue(id, out emotion);
-        if (!containsKey)
+        if (!_emotionsDict.TryGetValue(id, out emotion))
         {
             return;
         }
@@ -132,7 +131,7 @@ public class EmotionController : MonoBehaviour
         ParticleSystem[] particleSystems = particlesGameObject.GetComponentsInChildren<ParticleSystem>(true);
         // The object lives at least Duration, or longer if a particle system needs more, e.g.
         // Duration 2 and a 3.5 s system give 3.5.
-        float additionalDelay = emotion.Duration;
+        float destroyDelay = emotion.Duration;
         int count = particleSystems.Length;
         for (int i = 0; i < count; i++)
         {
@@ -146,8 +145,8 @@ public class EmotionController : MonoBehaviour
             mainModule.duration = emotion.Duration;
 
             float duration = ParticlesRunner.GetParticlesDuration(ps);
-            if (duration > additionalDelay)
-                additionalDelay = duration;
+            if (duration > destroyDelay)
+                destroyDelay = duration;
 
             ps.Play(false);
         }
@@ -162,7 +161,7 @@ public class EmotionController : MonoBehaviour
         }
 
 
-        Destroy(particlesGameObject, additionalDelay);
+        Destroy(particlesGameObject, destroyDelay);
     }
 
     private void StartEmotion(Emotion emotion)

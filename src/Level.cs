@@ -223,8 +223,7 @@ public class Level : MonoBehaviour
     {
 	    // The desk settings for a level sit under the child at Number + 1 in the desk settings
 	    // root.
-	    var i = Number + 1;
-	    _deskSettings = SceneSingleton<GameScene>.Instance.DesksSettings.GetChild(i).GetComponentsInChildren<DeskSettings>();
+	    _deskSettings = SceneSingleton<GameScene>.Instance.DesksSettings.GetChild(Number + 1).GetComponentsInChildren<DeskSettings>();
     }
 
     protected virtual void OnDestroy()

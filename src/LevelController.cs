@@ -567,8 +567,8 @@ public class LevelController : MonoBehaviour
     private void PlayLoopedSfx(int doorIndex)
     {
         // Spatialized sound is off only for door indexes 6 through 9.
-        var isArtefactAwareAfter = doorIndex < SpatializeBeforeLevelNumber || doorIndex > SpatializeAfterLevelNumber;
-        GameScene.Instance.SoundManager.PlayLoopedSfx(doorIndex - 1, _levels[doorIndex].DoorButton.transform, isArtefactAwareAfter);
+        var spatialize = doorIndex < SpatializeBeforeLevelNumber || doorIndex > SpatializeAfterLevelNumber;
+        GameScene.Instance.SoundManager.PlayLoopedSfx(doorIndex - 1, _levels[doorIndex].DoorButton.transform, spatialize);
     }
 
     private void SetDoorActive(int doorNumber, bool isActive, bool patchMaterials = false)

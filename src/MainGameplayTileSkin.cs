@@ -366,8 +366,8 @@ public class MainGameplayTileSkin : MonoBehaviour
     /// </summary>
     private void DisableBrownianMotion()
     {
-        var solveAlbumMatch = _tile != null && _tile.Type == TileType.PhantomStone;
-        if (solveAlbumMatch)
+        var isPhantomStone = _tile != null && _tile.Type == TileType.PhantomStone;
+        if (isPhantomStone)
         {
             var brownianMotions = GetComponentsInChildren<BrownianMotion>(true);
             foreach (var bm in brownianMotions)

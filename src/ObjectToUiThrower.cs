@@ -48,8 +48,7 @@ public class ObjectToUiThrower : MonoBehaviour
     _aim = SceneSingleton<GameScene>.Instance.UIManager.GetKeyTransform(keyPartInfo.KeyNumber);
     _keyPartInfo = keyPartInfo;
 
-    bool lastPart = _keyPartInfo.IsLastPart;
-    if (lastPart)
+    if (_keyPartInfo.IsLastPart)
     {
       _key = ShowCompletedKeyAnimationBeforeMovingToAim();
     }

@@ -33,8 +33,7 @@ public class OutScreenRemover : MonoBehaviour
     {
         Rect removingRect = GetRemovingRect();
         Vector3 objectPosition = Camera.main.WorldToViewportPoint(gameObject.transform.position);
-        bool isOutsideTheScreen = !removingRect.Contains(objectPosition);
-        return isOutsideTheScreen;
+        return !removingRect.Contains(objectPosition);
     }
 
     /// <summary>

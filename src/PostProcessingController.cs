@@ -81,23 +81,23 @@ using UnityEngine.PostProcessing;
             {
                 // settings is a struct: edit a copy and then assign it back, or the change is
                 // lost.
-                var bloom = _postProcessingBehaviour.profile.bloom.settings;
-                var bloom2 = profile.bloom.settings;
+                var currentBloom = _postProcessingBehaviour.profile.bloom.settings;
+                var newBloom = profile.bloom.settings;
 
-                bloom2.bloom.intensity = bloom.bloom.intensity;
-                bloom2.bloom.threshold = bloom.bloom.threshold;
+                newBloom.bloom.intensity = currentBloom.bloom.intensity;
+                newBloom.bloom.threshold = currentBloom.bloom.threshold;
 
-                profile.bloom.settings = bloom2;
+                profile.bloom.settings = newBloom;
 
-                var vignette = _postProcessingBehaviour.profile.vignette.settings;
-                var vignette2 = profile.vignette.settings;
+                var currentVignette = _postProcessingBehaviour.profile.vignette.settings;
+                var newVignette = profile.vignette.settings;
 
-                vignette2.roundness = vignette.roundness;
-                vignette2.intensity = vignette.intensity;
-                vignette2.smoothness = vignette.smoothness;
-                vignette2.color = vignette.color;
+                newVignette.roundness = currentVignette.roundness;
+                newVignette.intensity = currentVignette.intensity;
+                newVignette.smoothness = currentVignette.smoothness;
+                newVignette.color = currentVignette.color;
 
-                profile.vignette.settings = vignette2;
+                profile.vignette.settings = newVignette;
             }
 
             _postProcessingBehaviour.profile = profile;

@@ -544,9 +544,9 @@ public class Puzzle : MonoBehaviour
         // Progress t is measured from the last context only, as the ratio of distances, and is then
         // shared by all moving keys. For example, halfway along the path gives t = 0.5.
         var context = _deskController.MovingContexts[--i];
-        var dstFwSignedDistance = (context.DstPos - context.SrcPos).magnitude;
-        var tileFwSignedDistance = (context.Tile.MyTransform.localPosition - context.SrcPos).magnitude;
-        var t = tileFwSignedDistance / dstFwSignedDistance;
+        var srcToDstDistance = (context.DstPos - context.SrcPos).magnitude;
+        var srcToTileDistance = (context.Tile.MyTransform.localPosition - context.SrcPos).magnitude;
+        var t = srcToTileDistance / srcToDstDistance;
         float intensity = context.Tile.PuzzleElement.UpdateOverTargetIntencity(t);
         if (intensity > audioIntensity)
         {

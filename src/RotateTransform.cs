@@ -14,7 +14,7 @@ public class RotateTransform : MonoBehaviour
     void Update()
     {
         // Speed is in degrees per second per axis, applied in local space.
-        Quaternion rotX = Quaternion.Euler(Speed * Time.deltaTime);
-        thisTransform.localRotation *= rotX;
+        Quaternion deltaRotation = Quaternion.Euler(Speed * Time.deltaTime);
+        thisTransform.localRotation *= deltaRotation;
     }
 }

@@ -424,9 +424,9 @@ public class SettingsController : InspectorPropertiesScriptable
 		else if (version == 1)
 		{
 			// GraphicsQuality settings migration: setting value must be 1 instead of 2
-			var _graphicsQuality = PlayerPrefs.GetInt(GraphicsQualityKey, -1);
+			var storedGraphicsQuality = PlayerPrefs.GetInt(GraphicsQualityKey, -1);
 			// Stored qualities of 2 or more become 1. An unset value of -1 is left alone.
-			if (_graphicsQuality >= 2)
+			if (storedGraphicsQuality >= 2)
 			{
 				PlayerPrefs.SetInt(GraphicsQualityKey, 1);
 			}

@@ -12,7 +12,7 @@ public class SteamAchievementProvider : MonoBehaviour, IAchievementProvider
 		// Level 3 gives "grp.kensho.Level3". Ids must match the achievements defined on Steam.
 		var achievement = "grp.kensho.Level" + levelNumber;
 
-		var result = SteamUserStats.SetAchievement(achievement);
+		SteamUserStats.SetAchievement(achievement);
 		SteamUserStats.StoreStats();
 	}
 

@@ -393,11 +393,9 @@ public class Subtitles : MonoBehaviour
 
     private SpeechEvent GetSpeechEvent(string speechEventId)
     {
-        SpeechEvent speechEvent = null;
-
-        // A tag that parses entirely as a number, such as <1.5>, is a pause that uses the "Wait"
+                // A tag that parses entirely as a number, such as <1.5>, is a pause that uses the "Wait"
         // event's template.
-        speechEvent = TryGetWaitEvent(speechEventId);
+        var speechEvent = TryGetWaitEvent(speechEventId);
         if (speechEvent != null) { return speechEvent; }
 
         // Rotation, Position and Noise take an id plus three numbers, FOV takes one number, and

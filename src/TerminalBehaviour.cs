@@ -6,8 +6,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using System.Linq;
 using Fentalia;
-using YieldInstruction = UnityEngine.YieldInstruction;
-using WaitForEndOfFrame = UnityEngine.WaitForEndOfFrame;
 
 /// <summary>
 /// Debug console: splits input on spaces, takes the first word as the command name and passes all
@@ -75,9 +73,9 @@ public class TerminalBehaviour: MonoBehaviour
 
 		// Repeated spaces produce no empty arguments; input of only spaces yields zero words and
 		// is ignored.
-		string[] command = text.Split(ArgsSeparators, StringSplitOptions.RemoveEmptyEntries);
+		string[] args = text.Split(ArgsSeparators, StringSplitOptions.RemoveEmptyEntries);
 
-		if (command.Length == 0)
+		if (args.Length == 0)
 		{
 			return;
 		}
@@ -85,16 +83,16 @@ public class TerminalBehaviour: MonoBehaviour
 		Command handler;
 		// Command names match case-sensitively, and any unknown name falls back to listing the
 		// commands.
-		if (_commands.TryGetValue(command[0], out handler))
+		if (_commands.TryGetValue(args[0], out handler))
 		{
-			handler.Action(handler, command);
+			handler.Action(handler, args);
 		}
 		else
 		{
 			// Requires a "help" entry in the table; removing it would make every unknown command
 			// throw.
 			handler = _commands["help"];
-			handler.Action(handler, command);
+			handler.Action(handler, args);
 		}
 	}
 
@@ -136,7 +134,7 @@ public class TerminalBehaviour: MonoBehaviour
 		// before the scene goes away.
 		CoroutineTools.StartChainedCoroutine(
 			this,
-			CoroutineTools.Do((YieldInstruction) new WaitForEndOfFrame()),
+			CoroutineTools.Do(new WaitForEndOfFrame()),
 			CoroutineTools.Do(() => SceneManager.UnloadScene("Terminal")));
 	}
 
@@ -168,17 +166,17 @@ public class TerminalBehaviour: MonoBehaviour
 			Print("{0} = {1}", args[1], PlayerPrefs.GetInt(args[1]));
 			return;
 		}
-		int num;
+		int value;
 		// A value that does not parse leaves the stored preference unchanged.
-		if (!int.TryParse(args[2], out num))
+		if (!int.TryParse(args[2], out value))
 		{
 			Print("{0} accepts one integer argument", args[1]);
 			return;
 		}
-		PlayerPrefs.SetInt(args[1], num);
+		PlayerPrefs.SetInt(args[1], value);
 		// Saving right away keeps the change even if the app is killed without a normal exit.
 		PlayerPrefs.Save();
-		Print("{0} = {1}", args[1], num);
+		Print("{0} = {1}", args[1], value);
 	}
 
 	private void ExecutePrefFloat(Command command, string[] args)
@@ -203,17 +201,17 @@ public class TerminalBehaviour: MonoBehaviour
 			Print("{0} = {1}", args[1], PlayerPrefs.GetFloat(args[1]));
 			return;
 		}
-		float num;
+		float value;
 		// Parsing follows the current culture, so the decimal separator may be a comma on some
 		// devices.
-		if (!float.TryParse(args[2], out num))
+		if (!float.TryParse(args[2], out value))
 		{
 			Print("{0} accepts one float argument", args[1]);
 			return;
 		}
-		PlayerPrefs.SetFloat(args[1], num);
+		PlayerPrefs.SetFloat(args[1], value);
 		PlayerPrefs.Save();
-		Print("{0} = {1}", args[1], num);
+		Print("{0} = {1}", args[1], value);
 	}
 
 	private void ExecutePrefString(Command command, string[] args)

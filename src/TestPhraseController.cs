@@ -35,8 +35,8 @@ public class TestPhraseController : InspectorPropertiesBehaviour
 
     private void Start()
     {
-        var prefab = SceneSingleton<GameScene>.Instance.UIManager.GetComponentInChildren<TestButtonsController>(true);
-        _testButton = Instantiate(prefab.TestButtonPrefab, prefab.Buttons.transform, false);
+        var testButtonsController = SceneSingleton<GameScene>.Instance.UIManager.GetComponentInChildren<TestButtonsController>(true);
+        _testButton = Instantiate(testButtonsController.TestButtonPrefab, testButtonsController.Buttons.transform, false);
         _testButton.GetComponentInChildren<Text>(true).text = "Explode Test Phrase";
         _testButton.onClick.AddListener(ExplodeTestPhraseOnClick);
     }

@@ -122,7 +122,7 @@ public class ThemeController : MonoBehaviour {
     void OnFromRoomTransitionUpdate(float transition) {
         // Blends post-processing and common desk colours from the room's current look to the flash
         // state.
-        _postProcessing.SetState(_room.GetCurrentState(), _selectedTheme.States[3], transition);
+        _postProcessing.SetState(_room.GetCurrentState(), _selectedTheme.States[FlashStateNumber], transition);
         
         foreach(var deskMaterialSetting in DeskMaterialSettings) {
             if(!deskMaterialSetting.IsCommon) continue;

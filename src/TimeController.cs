@@ -47,7 +47,7 @@ public class TimeController : MonoBehaviour
         _cheater.TimeScaleChanged -= CheaterOnTimeScaleChanged;
     }
 
-    private void CheaterOnTimeScaleChanged(object obj, EventArgs args)
+    private void CheaterOnTimeScaleChanged(object sender, EventArgs eventArgs)
     {
         UpdateTimeScale();
     }

@@ -42,7 +42,7 @@ public class UIScreenWatcher : UIBehaviour
   private void RecalculateScreen()
   {
     // Previous type is captured before the fields are overwritten so a flip can be detected.
-    ScreenType currentType = ScreenType;
+    ScreenType previousType = ScreenType;
 
     ScreenWidth = Screen.width;
     ScreenHeight = Screen.height;
@@ -60,7 +60,7 @@ public class UIScreenWatcher : UIBehaviour
       ScreenType = ScreenType.S;
     }
 
-    if (currentType != ScreenType)
+    if (previousType != ScreenType)
     {
       InvokeEvents();
     }

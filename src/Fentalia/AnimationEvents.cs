@@ -15,15 +15,13 @@ namespace Fentalia
 		/// </summary>
 		public void OnAnimationEventInt(int intParameter)
 		{
-			UnityEvent evt = _events[intParameter];
-			evt.Invoke();
+			_events[intParameter].Invoke();
 		}
 
 
 		public void OnAnimationEvent(AnimationEvent evt)
 		{
-			UnityEvent unityEvent = _events[evt.intParameter];
-			unityEvent.Invoke();
+			_events[evt.intParameter].Invoke();
 		}
 	}
 }

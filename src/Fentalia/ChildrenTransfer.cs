@@ -6,19 +6,18 @@ namespace Fentalia
     {
         public void Transfer(Transform newRoot)
         {
-            var part = transform;
+            var oldRoot = transform;
             // Moving children onto their own parent would never empty the list.
-            if (part == newRoot)
+            if (oldRoot == newRoot)
             {
                 return;
             }
 
             // Always takes child 0, because reparenting removes it and shrinks the count. World
             // pose is kept.
-            while (part.childCount > 0)
+            while (oldRoot.childCount > 0)
             {
-                var sub = part.GetChild(0);
-                sub.SetParent(newRoot, true);
+                oldRoot.GetChild(0).SetParent(newRoot, true);
             }
         }
     }

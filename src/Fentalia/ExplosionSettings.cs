@@ -87,7 +87,7 @@ namespace Fentalia
                 // Removing our own bits first means fields set locally always win over the
                 // parent's.
                 var parentFieldsMaskConsideringMySelf =
-                    (ExplosionFieldsMask)parentSettings.FieldsMaskConsideringParent & ~Settings[i].FieldsMask;
+                    parentSettings.FieldsMaskConsideringParent & ~Settings[i].FieldsMask;
                 if ((parentFieldsMaskConsideringMySelf & ExplosionFieldsMask.Delay) == ExplosionFieldsMask.Delay)
                 {
                     Settings[i].Delay = parentSettings.Delay;

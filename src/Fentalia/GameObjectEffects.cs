@@ -259,8 +259,7 @@ namespace Fentalia {
 			effectContext.EffectObject = Instantiate( effectContext.Prefab, transform, false );
 			// Effect stays null if the prefab has no BaseEffectBehaviour, and enable, disable and
 			// Float0 then do nothing.
-			var effect = effectContext.EffectObject.GetComponent<BaseEffectBehaviour>();
-			effectContext.Effect = effect;
+			effectContext.Effect = effectContext.EffectObject.GetComponent<BaseEffectBehaviour>();
 			RaiseEvent( DidInstantiate, effectContext );
 		}
 
@@ -301,7 +300,6 @@ namespace Fentalia {
  
 		[System.Diagnostics.Conditional( "UNITY_ASSERTIONS" )]
 		private void AssertIsKeyValid( string key ) {
-			EffectContext ec = null;
 		}
 	}
 }

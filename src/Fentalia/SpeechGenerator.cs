@@ -47,8 +47,7 @@ namespace Fentalia
 			_soundManager.PlaySound(SoundId, gameObject, audioPlayer, _destroyDelay);
 
 			// Each gap is a fresh random value between Left and Right.
-			float intv = Random.Range(_interval.Left, _interval.Right);
-			Invoke("DoPlay", intv);
+			Invoke("DoPlay", Random.Range(_interval.Left, _interval.Right));
 		}
 
 		public void Stop()

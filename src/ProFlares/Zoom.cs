@@ -33,11 +33,11 @@ namespace ProFlares
             }
             dif = (prev - current) * -0.3f;
             pos = Mathf.Clamp(pos + dif, -1, 1);
-            Vector3 scale = thisTrans.localPosition;
+            Vector3 position = thisTrans.localPosition;
             // This frame's scroll or arrow value moves local z directly, kept within -2..3.
-            scale.z = Mathf.Clamp(thisTrans.localPosition.z + current, -2, 3);
+            position.z = Mathf.Clamp(thisTrans.localPosition.z + current, -2, 3);
  
-            thisTrans.localPosition = scale;
+            thisTrans.localPosition = position;
         }
     }
 }

@@ -33,14 +33,14 @@ namespace Fentalia.Wiring
                 return;
             }
 
-            var currentKeyPartCount = SceneSingleton<GameScene>.Instance.LevelController.CurrentLevel.GetLastCollectedKeyPartInfo();
+            var lastCollectedKeyPart = SceneSingleton<GameScene>.Instance.LevelController.CurrentLevel.GetLastCollectedKeyPartInfo();
 
             // Keys before the last collected key show as full, keys after it as empty.
-            if (keyIndex < currentKeyPartCount.KeyNumber)
+            if (keyIndex < lastCollectedKeyPart.KeyNumber)
             {
                 _full.Invoke();
             }
-            else if (keyIndex > currentKeyPartCount.KeyNumber)
+            else if (keyIndex > lastCollectedKeyPart.KeyNumber)
             {
                 _empty.Invoke();
             }
@@ -48,7 +48,7 @@ namespace Fentalia.Wiring
             {
                 // PartNumber 0 to 3 picks _part1 to _part4, anything else shows full; e.g.
                 // _keyIndex 2 with KeyNumber 1 and PartNumber 2 fires _part3.
-                switch (currentKeyPartCount.PartNumber)
+                switch (lastCollectedKeyPart.PartNumber)
                 {
                     case 0: _part1.Invoke(); break;
                     case 1: _part2.Invoke(); break;

@@ -36,8 +36,7 @@ namespace Fentalia.Wiring
             if(_environmentLevel && levelController.CurrentLevel.Number == 11)
             {
                 // Level.11の最終環境生成においてはOpendを拡張して使う
-                var L11 = (Level11)levelController.CurrentLevel;
-                openedLevelNumber = L11.EnvironmentLevelNumber;
+                openedLevelNumber = ((Level11)levelController.CurrentLevel).EnvironmentLevelNumber;
             }
             else
             {
