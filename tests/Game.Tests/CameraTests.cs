@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 14: moving around the room and between room, world, puzzle and cube.</summary>
+	/// <summary>Moving around the room and between room, world, puzzle and cube.</summary>
 	public class CameraTests
 	{
 		/// <summary>Starts past the intro on saved progress (7: level 1's door open, 6: its puzzle to pass, 14: level 1 done).</summary>

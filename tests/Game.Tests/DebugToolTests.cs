@@ -47,12 +47,12 @@ namespace Game.Tests
 		public void AJumpBackToALevelReloadsTheSceneAtThatProgress(string jump, int stepsBeforeThePuzzle)
 		{
 			var scene = StartWith(new[] { "DalsazaActivator.AmIDalsaza" }, 6);
-			var puzzle = Puzzle(scene, 2).Progress;
+			var puzzleProgress = Puzzle(scene, 2).Progress;
 			Assert.True(Host.Click(jump));
 			TestGame.Run(12f);
 
 			Assert.NotSame(scene, GameScene.Instance);
-			Assert.Equal(puzzle - stepsBeforeThePuzzle, GameScene.Instance.GameProgress.Progress);
+			Assert.Equal(puzzleProgress - stepsBeforeThePuzzle, GameScene.Instance.GameProgress.Progress);
 			Assert.Equal(2, GameScene.Instance.LevelController.CurrentLevel.Number);
 		}
 

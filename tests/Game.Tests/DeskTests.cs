@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 7: playing a level's desk — slide, new tile, match, score, game over.</summary>
+	/// <summary>Playing a level's desk — slide, new tile, match, score, game over.</summary>
 	public class DeskTests
 	{
 		/// <summary>Starts as a new player: level 0 deals its board once the intro's Continue is clicked.</summary>

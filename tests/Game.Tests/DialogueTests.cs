@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 15: the cube's story dialogue, the intros and the tutorial.</summary>
+	/// <summary>The cube's story dialogue, the intros and the tutorial.</summary>
 	public class DialogueTests
 	{
 		private static string Text(GameScene scene, string screen, string name) =>

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 9: key parts matched on the desk open the level's keys, and the last key completes the level.</summary>
+	/// <summary>Key parts matched on the desk open the level's keys, and the last key completes the level.</summary>
 	public class KeyTests
 	{
 		private static Level Level(GameScene scene, int number) =>
@@ -114,13 +114,13 @@ namespace Game.Tests
 		{
 			var scene = TestGame.Start(TestGame.NewFolder());
 			var level = Level(scene, 2);
-			var puzzle = level.Puzzle.Progress;
-			Assert.Equal(puzzle, level.Progress(false, 1, 1));
-			Assert.Equal(puzzle + 1, level.Progress(true, 0, 0));
-			Assert.Equal(puzzle + 6, level.Progress(true, 1, 2));
+			var puzzleProgress = level.Puzzle.Progress;
+			Assert.Equal(puzzleProgress, level.Progress(false, 1, 1));
+			Assert.Equal(puzzleProgress + 1, level.Progress(true, 0, 0));
+			Assert.Equal(puzzleProgress + 6, level.Progress(true, 1, 2));
 			Assert.Equal(level.Progress(true, 1, 2) + 1, Level(scene, 3).Progress(false, 0, 0));
-			Assert.Equal(puzzle + 4, level.Progress(true, 1, 9));
-			Assert.Equal(puzzle + 2, level.Progress(true, -1, 1));
+			Assert.Equal(puzzleProgress + 4, level.Progress(true, 1, 9));
+			Assert.Equal(puzzleProgress + 2, level.Progress(true, -1, 1));
 		}
 
 		/// <summary>Level 1's tutorial key opens once seven tiles are matched, marks the keys' intro played,

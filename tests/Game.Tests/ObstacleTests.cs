@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 11: the desk's obstacles behave by their rules.</summary>
+	/// <summary>The desk's obstacles behave by their rules.</summary>
 	public class ObstacleTests
 	{
 		private static char At(DeskController desk, int row, int col)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 10: a level's key puzzle is solved and the next door opens.</summary>
+	/// <summary>A level's key puzzle is solved and the next door opens.</summary>
 	public class PuzzleTests
 	{
 		/// <summary>Starts in the room with level n's puzzle to pass, its keys placed from the button.</summary>

@@ -156,7 +156,7 @@ namespace Game.Tests
 			var scene = StartOnBoard(0, 1, 3);
 			var settings = scene.ThemeController.SelectedTheme.ExplosionSettings;
 			// The explosion's one bit, with no gravity: only the explosion moves the pieces.
-			var mask = (ExplosionFieldsMask)0x10;
+			var mask = ExplosionFieldsMask.Explosion;
 			settings.Settings[0] = new ExplosionIterationSettings
 			{
 				FieldsMask = mask, FieldsMaskConsideringParent = mask,
