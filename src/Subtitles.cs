@@ -393,7 +393,7 @@ public class Subtitles : MonoBehaviour
 
     private SpeechEvent GetSpeechEvent(string speechEventId)
     {
-                // A tag that parses entirely as a number, such as <1.5>, is a pause that uses the "Wait"
+        // A tag that parses entirely as a number, such as <1.5>, is a pause that uses the "Wait"
         // event's template.
         var speechEvent = TryGetWaitEvent(speechEventId);
         if (speechEvent != null) { return speechEvent; }
